@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using Excel = Microsoft.Office.Interop.Excel;
 using ExcelExtensions;
-using RiskAMPTools;
 
 namespace SelleVel
 {

@@ -40,6 +40,19 @@ namespace SelleVel
         public const int FLAG_QV_CUMULATIVE = 0x0400;
         public const int FLAG_QV_HISTOGRAM = 0x0800;
 
+        /// <summary>
+        /// The Quick View options, named as QuickView uses them; each is the control's own bit.
+        /// </summary>
+        public enum QuickViewFlags
+        {
+            FLAG_ADD_HISTOGRAM = FLAG_QV_HISTOGRAM,
+            FLAG_ADD_CUMULATIVE = FLAG_QV_CUMULATIVE,
+            FLAG_ADD_CURVE = FLAG_QV_CURVE,
+            FLAG_ADD_BORDER = FLAG_HISTOGRAMBORDER,
+            FLAG_ADD_VALUES = FLAG_SHOWVALUES,
+            FLAG_SHOW_PCT_ENABLED = FLAG_SHOWPERCENTILES
+        }
+
         double m_min = -1.0;                  // values as used by drawing functions
         double m_max = 1.0;
         double m_mean = 0;

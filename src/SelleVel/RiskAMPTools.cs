@@ -368,6 +368,91 @@ namespace SelleVel
             EditActiveChart();
         }
         /// <summary>
+        /// The counterpart of Shutdown, called once Application is set: creates the chart manager,
+        /// takes Excel's window as the dialogs' owner, builds the menus and the Active Chart popup,
+        /// starts the timer and installs the mouse hook for this Excel version.
+        /// </summary>
+        public void Startup()
+        {
+            m_chartManager = new ChartManager();
+            dPointsPerPixel = m_chartManager.Chart.GetPointsPerPixel();
+
+            m_wndExcel = new NativeWindow();
+            m_wndExcel.AssignHandle(new IntPtr(Application.Hwnd));
+
+            dAppVersion = double.Parse(Application.Version, CultureInfo.InvariantCulture);
+
+            // Menu on the worksheet menu bar, one button per command of Menu2003ClickHandler
+            m_menu2003 = Application.CommandBars["Worksheet Menu Bar"].Controls.Add(Office.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_menu2003.Caption = "Simulation";
+            Office.CommandBarControls menuControls = ((Office.CommandBarPopup)m_menu2003).Controls;
+
+            m_menu = (Office.CommandBarPopup)menuControls.Add(Office.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_menu.Caption = "Tools";
+            m_menuInsertDistribution = (Office.CommandBarButton)m_menu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_menuInsertDistribution.Caption = "Insert Random Distribution";
+            m_menuInsertDistribution.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_menuInsertDistribution_Click);
+            m_menuQuickView = (Office.CommandBarButton)m_menu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_menuQuickView.Caption = "Quick View";
+            m_menuQuickView.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_menuQuickView_Click);
+            m_menuCorrelation = (Office.CommandBarButton)m_menu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_menuCorrelation.Caption = "Correlation";
+            m_menuCorrelation.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_menuCorrelation_Click);
+
+            string[] captions = { "Run Simulation", "Run Simulation Again", "Replay Simulation", "Chart Wizard",
+                "Lock Simulation Functions", "Unlock Simulation Functions", "Advanced Properties", "Help", "About", "Register" };
+            m_menu2003Buttons = new Office.CommandBarButton[captions.Length];
+            for (int i = 0; i < captions.Length; i++)
+            {
+                m_menu2003Buttons[i] = (Office.CommandBarButton)menuControls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+                m_menu2003Buttons[i].Caption = captions[i];
+                m_menu2003Buttons[i].Parameter = (BASE_PARAMETER_ID + i).ToString();
+                m_menu2003Buttons[i].Click += new Office._CommandBarButtonEvents_ClickEventHandler(Menu2003ClickHandler);
+            }
+
+            // Popup shown by the timer after a right-click on an Active Chart
+            m_activeChartsMenu = Application.CommandBars.Add("Active Chart", Office.MsoBarPosition.msoBarPopup, missing, true);
+            m_acmEdit = (Office.CommandBarButton)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_acmEdit.Caption = "Edit";
+            m_acmEdit.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmEdit_Click);
+            Office.CommandBarButton acmDelete = (Office.CommandBarButton)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            acmDelete.Caption = "Delete";
+            acmDelete.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmDelete_Click);
+
+            m_acmBringForwardMenu = (Office.CommandBarPopup)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_acmBringForwardMenu.Caption = "Bring Forward";
+            m_acmBringToFront = (Office.CommandBarButton)m_acmBringForwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_acmBringToFront.Caption = "Bring to Front";
+            m_acmBringToFront.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmBringToFront_Click);
+            m_acmBringForward = (Office.CommandBarButton)m_acmBringForwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_acmBringForward.Caption = "Bring Forward";
+            m_acmBringForward.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmBringForward_Click);
+
+            m_acmSendBackwardMenu = (Office.CommandBarPopup)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_acmSendBackwardMenu.Caption = "Send Backward";
+            m_acmSendToBack = (Office.CommandBarButton)m_acmSendBackwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_acmSendToBack.Caption = "Send to Back";
+            m_acmSendToBack.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmSendToBack_Click);
+            m_acmSendBackward = (Office.CommandBarButton)m_acmSendBackwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_acmSendBackward.Caption = "Send Backward";
+            m_acmSendBackward.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmSendBackward_Click);
+
+            m_timer.Interval = DEFAULT_TIMER_INTERVAL;
+            m_timer.Tick += new System.EventHandler(this.m_timer_Tick);
+            m_timer.Start();
+
+            // The 2007 procedure serves every later version too
+            if (dAppVersion < 12)
+            {
+                MouseHookProcedure = new HookProc(RiskAMPTools.MouseHookProc2003);
+            }
+            else
+            {
+                MouseHookProcedure = new HookProc(RiskAMPTools.MouseHookProc2007);
+            }
+            hHook = SetWindowsHookEx(WH_MOUSE, MouseHookProcedure, IntPtr.Zero, AppDomain.GetCurrentThreadId());
+        }
+        /// <summary>
         /// The timer is stopped, then the chart mutex is taken so no refresh is in progress while
         /// things are torn down. The mutex is never released afterwards.
         /// </summary>
@@ -2206,7 +2291,7 @@ namespace SelleVel
                 try
                 {
                     m_insertRange = (Excel.Range)retVal;
-                    range = ExcelUtility.RangeInvoke<string>(m_insertRange, "Address", false, false, Excel.XlReferenceStyle.xlA1);
+                    range = ExcelUtility.RangeInvoke<string>(m_insertRange, "Address", new object[] { false, false, Excel.XlReferenceStyle.xlA1 });
                     object f = ExcelUtility.RangeInvoke<object>(m_insertRange, "Formula");
                     if (f != null)
                         eq = f.ToString();
