@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SelleVel.Tests
+{
+    /// <summary>One UI thread for every test, as Excel has one; modal windows are answered from a timer.</summary>
+    public static class Ui
+    {
+        static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+
+        static Ui()
+        {
+            var t = new Thread(() => { foreach (var a in queue.GetConsumingEnumerable()) a(); });
+            t.IsBackground = true;
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+        }
+
+        public static void Run(Action body)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                queue.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (error != null) throw new Exception(error.Message, error);
+        }
+
+        /// <summary>Lets the message loop run (timers tick, BeginInvoke lands) for the given time.</summary>
+        public static void Pump(int ms)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            do { Application.DoEvents(); Thread.Sleep(10); } while (DateTime.Now < end);
+        }
+
+        /// <summary>While body runs, answers each window whose caption contains the text, once, in order.</summary>
+        public static void Answer(Action body, params Tuple<string, Action<Form>>[] answers)
+        {
+            int next = 0;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                if (next >= answers.Length) return;
+                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && f.Text.Contains(answers[next].Item1));
+                if (form != null) answers[next++].Item2(form);
+            };
+            timer.Start();
+            try { body(); } finally { timer.Stop(); timer.Dispose(); }
+            Assert.Equal(answers.Length, next);
+        }
+
+        public static Tuple<string, Action<Form>> On(string caption, Action<Form> act) { return Tuple.Create(caption, act); }
+
+        public static Tuple<string, Action<Form>> On(string caption, DialogResult result)
+        {
+            return Tuple.Create<string, Action<Form>>(caption, f => f.DialogResult = result);
+        }
+
+        /// <summary>A private field of a form or control, as the user sees it.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            var f = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+            return (T)f.GetValue(owner);
+        }
+    }
+}
