@@ -37,6 +37,10 @@ namespace Engine
         public static void xlAutoOpen(Excel.ApplicationClass application)
         {
             app = application;
+            // A new Excel starts with no reference cells, no results and the functions unlocked
+            referenceCells.Clear();
+            locked = false;
+            results = new Dictionary<string, object[]>(StringComparer.OrdinalIgnoreCase);
 
             app.RegisterFunction("NormalValue", Function(a => Value(new Normal(Arg(a, 0), Arg(a, 1), random))));
             app.RegisterFunction("TruncatedNormalValue", Function(TruncatedNormal));
