@@ -34,25 +34,25 @@ namespace ExcelHost
         private bool m_popupShown;
 
         /// <summary>Opens a workbook file (format: README).</summary>
-        public Host(string workbookFile) : this()
+        public Host(string workbookFile) : this(File.ReadAllText(workbookFile), null)
         {
-            Open(File.ReadAllText(workbookFile));
         }
 
-        public static Host FromText(string workbookText)
+        /// <summary>Opens a workbook given as text; version, when given, is the Excel version the add-in loads into.</summary>
+        public static Host FromText(string workbookText, string version = null)
         {
-            Host host = new Host();
-            host.Open(workbookText);
-            return host;
+            return new Host(workbookText, version);
         }
 
         // As Excel starts: its window, then the engine and the add-in; the workbook opens after
-        private Host()
+        private Host(string workbookText, string version)
         {
             Window = new Form();
             Window.Text = "Excel";
             Window.Size = new Size(800, 600);
             App = new Excel.ApplicationClass();
+            if (version != null)
+                App.Version = version;
             App.Hwnd = Window.Handle.ToInt32();
             App.CommandBars.PopupShown += ShowPopup;
 
@@ -65,6 +65,7 @@ namespace ExcelHost
             m_connect.OnConnection(App, ext_ConnectMode.ext_cm_Startup, AddIn, ref custom);
             AddIn.Connect = true;
             m_connect.OnStartupComplete(ref custom);
+            Open(workbookText);
         }
 
         private void Open(string workbookText)
