@@ -40,20 +40,28 @@ namespace SelleVel.Tests
             do { Application.DoEvents(); Thread.Sleep(10); } while (DateTime.Now < end);
         }
 
-        /// <summary>While body runs, answers each window whose caption contains the text, once, in order.</summary>
+        /// <summary>
+        /// While body runs, answers each window whose caption contains the text, once, in order. A modal window
+        /// that no answer takes is cancelled after 3 s, so that a fault fails the test instead of hanging it.
+        /// </summary>
         public static void Answer(Action body, params Tuple<string, Action<Form>>[] answers)
         {
-            int next = 0;
+            int next = 0, unexpected = 0;
+            Form waiting = null;
+            DateTime since = DateTime.Now;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                if (next >= answers.Length) return;
-                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && f.Text.Contains(answers[next].Item1));
-                if (form != null) answers[next++].Item2(form);
+                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (form == null) return;
+                if (next < answers.Length && form.Text.Contains(answers[next].Item1)) { answers[next++].Item2(form); waiting = null; }
+                else if (form != waiting) { waiting = form; since = DateTime.Now; }
+                else if (DateTime.Now - since > TimeSpan.FromSeconds(3)) { form.DialogResult = DialogResult.Cancel; unexpected++; waiting = null; }
             };
             timer.Start();
             try { body(); } finally { timer.Stop(); timer.Dispose(); }
             Assert.Equal(answers.Length, next);
+            Assert.Equal(0, unexpected);
         }
 
         public static Tuple<string, Action<Form>> On(string caption, Action<Form> act) { return Tuple.Create(caption, act); }
