@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Windows.Forms;
 using ExcelHost;
 using Xunit;
 using Office = Microsoft.Office.Core;
@@ -14,14 +15,18 @@ namespace SelleVel.Tests
             {
                 Host host = Host.FromText("[Sheet1]\nA1 1\n");
                 string menu = host.Execute("menu");
-                Assert.Contains("Run Simulation", menu);
-                Assert.Contains("Quick View", menu);
+                Assert.Contains("Insert Random Distribution", menu);
+                Assert.Contains("Correlation", menu);
                 Office.CommandBarPopup sim = (Office.CommandBarPopup)host.App.CommandBars["Worksheet Menu Bar"].Controls["Simulation"];
-                Office.CommandBarControl run = sim.Controls["Run Simulation"];
-                Assert.Equal("14128", run.Parameter);
-                Assert.NotNull(host.App.CommandBars["Active Chart"]);
+                Assert.Equal("14128", sim.Controls["Run Simulation"].Parameter);
+                Assert.Equal("14137", sim.Controls["Register"].Parameter);
+                Assert.Contains("Edit", string.Join(",", host.App.CommandBars["Active Chart"].Controls.Cast<Office.CommandBarControl>().Select(c => c.Caption)));
                 Assert.IsType<RiskAMPTools>(host.AddIn.Object);
+
+                host.Execute("menu Quick View");
+                Form quickView = Application.OpenForms.OfType<QuickView>().Single();
                 host.Quit();
+                Assert.True(quickView.IsDisposed);
             });
         }
     }
