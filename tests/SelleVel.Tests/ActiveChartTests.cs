@@ -30,12 +30,6 @@ namespace SelleVel.Tests
             return string.Join("|", s.Name, s.AlternativeText, s.Left, s.Top, s.Width, s.Height, s.ZOrderPosition);
         }
 
-        static void Click(LinkLabel link)
-        {
-            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
-        }
-
         static void Click(Form form, string button)
         {
             Ui.Field<Button>(form, button).PerformClick();
@@ -57,7 +51,7 @@ namespace SelleVel.Tests
             host.Execute("select B2");
             host.Execute("menu Quick View");
             QuickView qv = Open<QuickView>();
-            Click(Ui.Field<LinkLabel>(qv, "linkLabel1"));
+            Ui.Click(Ui.Field<LinkLabel>(qv, "linkLabel1"));
             return Ui.Field<RAMPChartCtl>(qv, "chart").ChartProperties;
         }
 
@@ -66,7 +60,7 @@ namespace SelleVel.Tests
             string props = QuickViewWithData(host);
             LinkLabel embed = Ui.Field<LinkLabel>(Open<QuickView>(), "linkEmbed");
             Assert.True(embed.Enabled);
-            Click(embed);
+            Ui.Click(embed);
             return props;
         }
 
@@ -77,7 +71,7 @@ namespace SelleVel.Tests
             host.Execute("menu Correlation");
             CorrelationView cv = Open<CorrelationView>();
             Ui.Field<TextBox>(Ui.Field<ExcelExtensions.RefEdit>(cv, "reCell2"), "tbAddress").Text = "C2";
-            Click(Ui.Field<LinkLabel>(cv, "linkLabel1"));
+            Ui.Click(Ui.Field<LinkLabel>(cv, "linkLabel1"));
             RAMPChartCtl chart = Ui.Field<RAMPChartCtl>(cv, "chart");
             string props = chart.ChartProperties;
             chart.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Embed Active Chart").PerformClick();

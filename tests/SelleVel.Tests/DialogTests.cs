@@ -30,12 +30,7 @@ namespace SelleVel.Tests
             Ui.Pump(50);
         }
 
-        static void Click(object form, string link)
-        {
-            LinkLabel l = Ui.Field<LinkLabel>(form, link);
-            typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(l, new object[] { new LinkLabelLinkClickedEventArgs(l.Links[0]) });
-        }
+        static void Click(object form, string link) { Ui.Click(Ui.Field<LinkLabel>(form, link)); }
 
         // Marks reference cells, as the engine's own command does
         static void Mark(Host host, string cells)

@@ -71,6 +71,13 @@ namespace SelleVel.Tests
             return Tuple.Create<string, Action<Form>>(caption, f => f.DialogResult = result);
         }
 
+        /// <summary>Clicks a link, as the user does.</summary>
+        public static void Click(LinkLabel link)
+        {
+            typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+        }
+
         /// <summary>A private field of a form or control, as the user sees it.</summary>
         public static T Field<T>(object owner, string name)
         {
