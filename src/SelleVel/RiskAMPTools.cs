@@ -389,53 +389,33 @@ namespace SelleVel
 
             m_menu = (Office.CommandBarPopup)menuControls.Add(Office.MsoControlType.msoControlPopup, missing, missing, missing, true);
             m_menu.Caption = "Tools";
-            m_menuInsertDistribution = (Office.CommandBarButton)m_menu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_menuInsertDistribution.Caption = "Insert Random Distribution";
-            m_menuInsertDistribution.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_menuInsertDistribution_Click);
-            m_menuQuickView = (Office.CommandBarButton)m_menu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_menuQuickView.Caption = "Quick View";
-            m_menuQuickView.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_menuQuickView_Click);
-            m_menuCorrelation = (Office.CommandBarButton)m_menu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_menuCorrelation.Caption = "Correlation";
-            m_menuCorrelation.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_menuCorrelation_Click);
+            m_menuInsertDistribution = AddButton(m_menu.Controls, "Insert Random Distribution", m_menuInsertDistribution_Click);
+            m_menuQuickView = AddButton(m_menu.Controls, "Quick View", m_menuQuickView_Click);
+            m_menuCorrelation = AddButton(m_menu.Controls, "Correlation", m_menuCorrelation_Click);
 
             string[] captions = { "Run Simulation", "Run Simulation Again", "Replay Simulation", "Chart Wizard",
                 "Lock Simulation Functions", "Unlock Simulation Functions", "Advanced Properties", "Help", "About", "Register" };
             m_menu2003Buttons = new Office.CommandBarButton[captions.Length];
             for (int i = 0; i < captions.Length; i++)
             {
-                m_menu2003Buttons[i] = (Office.CommandBarButton)menuControls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-                m_menu2003Buttons[i].Caption = captions[i];
+                m_menu2003Buttons[i] = AddButton(menuControls, captions[i], Menu2003ClickHandler);
                 m_menu2003Buttons[i].Parameter = (BASE_PARAMETER_ID + i).ToString();
-                m_menu2003Buttons[i].Click += new Office._CommandBarButtonEvents_ClickEventHandler(Menu2003ClickHandler);
             }
 
             // Popup shown by the timer after a right-click on an Active Chart
             m_activeChartsMenu = Application.CommandBars.Add("Active Chart", Office.MsoBarPosition.msoBarPopup, missing, true);
-            m_acmEdit = (Office.CommandBarButton)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_acmEdit.Caption = "Edit";
-            m_acmEdit.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmEdit_Click);
-            Office.CommandBarButton acmDelete = (Office.CommandBarButton)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            acmDelete.Caption = "Delete";
-            acmDelete.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmDelete_Click);
+            m_acmEdit = AddButton(m_activeChartsMenu.Controls, "Edit", m_acmEdit_Click);
+            AddButton(m_activeChartsMenu.Controls, "Delete", m_acmDelete_Click);
 
             m_acmBringForwardMenu = (Office.CommandBarPopup)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlPopup, missing, missing, missing, true);
             m_acmBringForwardMenu.Caption = "Bring Forward";
-            m_acmBringToFront = (Office.CommandBarButton)m_acmBringForwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_acmBringToFront.Caption = "Bring to Front";
-            m_acmBringToFront.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmBringToFront_Click);
-            m_acmBringForward = (Office.CommandBarButton)m_acmBringForwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_acmBringForward.Caption = "Bring Forward";
-            m_acmBringForward.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmBringForward_Click);
+            m_acmBringToFront = AddButton(m_acmBringForwardMenu.Controls, "Bring to Front", m_acmBringToFront_Click);
+            m_acmBringForward = AddButton(m_acmBringForwardMenu.Controls, "Bring Forward", m_acmBringForward_Click);
 
             m_acmSendBackwardMenu = (Office.CommandBarPopup)m_activeChartsMenu.Controls.Add(Office.MsoControlType.msoControlPopup, missing, missing, missing, true);
             m_acmSendBackwardMenu.Caption = "Send Backward";
-            m_acmSendToBack = (Office.CommandBarButton)m_acmSendBackwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_acmSendToBack.Caption = "Send to Back";
-            m_acmSendToBack.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmSendToBack_Click);
-            m_acmSendBackward = (Office.CommandBarButton)m_acmSendBackwardMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
-            m_acmSendBackward.Caption = "Send Backward";
-            m_acmSendBackward.Click += new Office._CommandBarButtonEvents_ClickEventHandler(m_acmSendBackward_Click);
+            m_acmSendToBack = AddButton(m_acmSendBackwardMenu.Controls, "Send to Back", m_acmSendToBack_Click);
+            m_acmSendBackward = AddButton(m_acmSendBackwardMenu.Controls, "Send Backward", m_acmSendBackward_Click);
 
             m_timer.Interval = DEFAULT_TIMER_INTERVAL;
             m_timer.Tick += new System.EventHandler(this.m_timer_Tick);
@@ -451,6 +431,13 @@ namespace SelleVel
                 MouseHookProcedure = new HookProc(RiskAMPTools.MouseHookProc2007);
             }
             hHook = SetWindowsHookEx(WH_MOUSE, MouseHookProcedure, IntPtr.Zero, AppDomain.GetCurrentThreadId());
+        }
+        private Office.CommandBarButton AddButton(Office.CommandBarControls controls, string caption, Office._CommandBarButtonEvents_ClickEventHandler click)
+        {
+            Office.CommandBarButton button = (Office.CommandBarButton)controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            button.Caption = caption;
+            button.Click += click;
+            return button;
         }
         /// <summary>
         /// The timer is stopped, then the chart mutex is taken so no refresh is in progress while
