@@ -33,12 +33,7 @@ namespace ExcelHost
         private IDTExtensibility2 m_connect;
         private bool m_popupShown;
 
-        /// <summary>Opens a workbook file (format: README).</summary>
-        public Host(string workbookFile) : this(File.ReadAllText(workbookFile), null)
-        {
-        }
-
-        /// <summary>Opens a workbook given as text; version, when given, is the Excel version the add-in loads into.</summary>
+        /// <summary>Opens a workbook given as text (format: README); version, when given, is the Excel version the add-in loads into.</summary>
         public static Host FromText(string workbookText, string version = null)
         {
             return new Host(workbookText, version);
@@ -150,6 +145,10 @@ namespace ExcelHost
                 case "sheet":
                     ((Excel._Worksheet)App.Worksheets[arg]).Activate();
                     Console.WriteLine("active sheet " + arg);
+                    break;
+                case "rename":
+                    sheet.Name = arg;
+                    Console.WriteLine("sheet renamed " + sheet.Name);
                     break;
                 case "select":
                     Select(sheet, arg);

@@ -1,6 +1,7 @@
-// Stand-in for Excel the program: `mono ExcelHost.exe <workbook file>` shows Excel's window and
+// Stand-in for Excel the program: `mono ExcelHost.exe <workbook file> [Excel version]` shows Excel's window and
 // runs the commands read from standard input, one a line, on the window's thread.
 using System;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,7 +13,7 @@ namespace ExcelHost
         [STAThread]
         static void Main(string[] args)
         {
-            Host host = new Host(args[0]);
+            Host host = Host.FromText(File.ReadAllText(args[0]), args.Length > 1 ? args[1] : null);
             Thread reader = new Thread(() => ReadCommands(host));
             reader.IsBackground = true;
             host.Window.Shown += delegate { reader.Start(); };
