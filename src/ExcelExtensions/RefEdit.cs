@@ -112,6 +112,22 @@ namespace ExcelExtensions {
             }
         }
         #endregion
+        #region Property - QualifiedAddress
+        /// <summary>
+        /// The address; one without a sheet name gets the quoted name of its sheet, or else of the
+        /// active sheet, which keeps names with spaces valid. Example: "B4" on sheet "Model 1"
+        /// gives "'Model 1'!B4".
+        /// </summary>
+        public string QualifiedAddress {
+            get {
+                if (Address.IndexOf('!') >= 0) {
+                    return Address;
+                }
+                Msxl.Worksheet sheet = (Worksheet != null) ? Worksheet : (Msxl.Worksheet)m_app.ActiveSheet;
+                return string.Format("'{0}'!{1}", sheet.Name, Address);
+            }
+        }
+        #endregion
         #region Property - Worksheet
         /// <summary>
         /// The sheet that the address names, the controlling sheet for an address without a sheet

@@ -211,32 +211,9 @@ namespace SelleVel
 
 			Globals.ToolsInstance.PasteActiveChart(
 				"Correlation",
-				QualifiedAddress(reCell1),
-				QualifiedAddress(reCell2),
+				reCell1.QualifiedAddress,
+				reCell2.QualifiedAddress,
 				chart.ChartProperties);
-		}
-		#endregion
-
-		#region QualifiedAddress
-		/// <summary>
-		/// An address without a sheet name gets the quoted name of the RefEdit's sheet, or of the
-		/// active sheet, as QuickView does. Example: "B4" on sheet "Model 1" gives "'Model 1'!B4".
-		/// </summary>
-		private string QualifiedAddress(ExcelExtensions.RefEdit re)
-		{
-			string strSrc = re.Address;
-			if (strSrc.IndexOf('!') < 0)
-			{
-				if (re.Worksheet != null)
-				{
-					strSrc = string.Format("'{0}'!{1}", re.Worksheet.Name, re.Address);
-				}
-				else
-				{
-					strSrc = string.Format("'{0}'!{1}", ((Excel.Worksheet)m_app.ActiveSheet).Name, re.Address);
-				}
-			}
-			return strSrc;
 		}
 		#endregion
 

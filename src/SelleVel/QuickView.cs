@@ -336,21 +336,7 @@ namespace SelleVel
 			Close();
 
 			//	Find the address, which could possibly fail
-			string strSrc = Address;
-			// An unqualified address gets a quoted sheet name, which keeps names with spaces
-			// valid. Example: "B4" on sheet "Model 1" becomes "'Model 1'!B4". The sheet is taken
-			// from reCell when it has one, otherwise from the active sheet.
-			if (strSrc.IndexOf('!') < 0)
-			{
-				if (reCell.Worksheet != null)
-				{
-					strSrc = string.Format("'{0}'!{1}", reCell.Worksheet.Name, Address);
-				}
-				else
-				{
-					strSrc = string.Format("'{0}'!{1}", ((Excel.Worksheet)Application.ActiveSheet).Name, Address);
-				}
-			}
+			string strSrc = reCell.QualifiedAddress;
 
 			// The image was copied to the clipboard before Close, so the paste does not depend on
 			// the dialog still being open.

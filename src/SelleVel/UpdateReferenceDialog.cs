@@ -20,7 +20,6 @@ namespace SelleVel
         #endregion
 
         #region Private Members
-        private Excel.Application m_app = null;
         private int m_shapeID = 0;
         private string m_originalReference = null;
         #endregion
@@ -34,15 +33,13 @@ namespace SelleVel
         #region Constructor
         public UpdateReferenceDialog(Excel.Application app)
         {
-            m_app = app;
-
             InitializeComponent();
 
             CenterToParent();
 
             delegateStartURD = new StartURD(StartURDMethod);
 
-            reNew.App = m_app;
+            reNew.App = app;
 
             FormClosing += new FormClosingEventHandler(UpdateReferenceDialog_FormClosing);
         }
@@ -55,7 +52,6 @@ namespace SelleVel
         /// </summary>
         public void Cleanup()
         {
-            m_app = null;
             reNew.Cleanup();
 
             FormClosing -= new FormClosingEventHandler(UpdateReferenceDialog_FormClosing);
@@ -89,19 +85,12 @@ namespace SelleVel
         #endregion
         #region bOK_Click
         /// <summary>
-        /// A reference without a sheet name gets the quoted name of its sheet, or of the active
-        /// sheet, as an embedded chart's references do. Example: "B4" on "Model 1" gives
-        /// "'Model 1'!B4".
+        /// A reference without a sheet name gets a sheet name, as an embedded chart's references
+        /// do (RefEdit.QualifiedAddress).
         /// </summary>
         private void bOK_Click(object sender, EventArgs e)
         {
-            string newReference = reNew.Address;
-            if (newReference.IndexOf('!') < 0)
-            {
-                Excel.Worksheet sheet = (reNew.Worksheet != null) ? reNew.Worksheet : (Excel.Worksheet)m_app.ActiveSheet;
-                newReference = string.Format("'{0}'!{1}", sheet.Name, reNew.Address);
-            }
-            Globals.ToolsInstance.UpdateReference(m_shapeID, m_originalReference, newReference);
+            Globals.ToolsInstance.UpdateReference(m_shapeID, m_originalReference, reNew.QualifiedAddress);
             Close();
         }
         #endregion
