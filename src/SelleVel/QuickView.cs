@@ -466,25 +466,25 @@ namespace SelleVel
 			// precision serves every statistic. Each loop stops once rounding moves the value by
 			// at most 5% of itself. Example: dSD = 0.27 gives 0 (error 100%), then 0.3 (11%), then
 			// 0.27 (0%), so iPlaces = 2. A zero value gives 0/0 = NaN, which fails the comparison,
-			// so it never adds places.
+			// so it never adds places. Math.Round takes at most 15 places, so the loops stop there.
 			for (
 				; 
-				System.Math.Abs((System.Math.Round(dSD, iPlaces) - dSD) / dSD) > dPct; 
+				iPlaces < 15 && System.Math.Abs((System.Math.Round(dSD, iPlaces) - dSD) / dSD) > dPct; 
 				iPlaces++)
 			{
 			}
 			for (;
-				System.Math.Abs((System.Math.Round(dMean, iPlaces) - dMean) / dMean) > dPct;
+				iPlaces < 15 && System.Math.Abs((System.Math.Round(dMean, iPlaces) - dMean) / dMean) > dPct;
 				iPlaces++)
 			{
 			}
 			for (;
-				System.Math.Abs((System.Math.Round(dMin, iPlaces) - dMin) / dMin) > dPct;
+				iPlaces < 15 && System.Math.Abs((System.Math.Round(dMin, iPlaces) - dMin) / dMin) > dPct;
 				iPlaces++)
 			{
 			}
 			for (;
-				System.Math.Abs((System.Math.Round(dMax, iPlaces) - dMax) / dMax) > dPct;
+				iPlaces < 15 && System.Math.Abs((System.Math.Round(dMax, iPlaces) - dMax) / dMax) > dPct;
 				iPlaces++)
 			{
 			}

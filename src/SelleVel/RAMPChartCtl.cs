@@ -676,7 +676,7 @@ namespace SelleVel
             }
 
             m_mean = m_A / (m_A + m_B);
-            double dmean = rc.Left + (width - dxspace) / 2 + (m_mean - m_min) * dxspace;
+            double dmean = rc.Left + (width - dxspace) / 2 + (m_mean - lx) * dxspace;
             // m_grayPen is shared, so its dash style is set back to solid after each dashed line.
             m_grayPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
             graphics.DrawLine(m_grayPen,
@@ -1143,7 +1143,7 @@ namespace SelleVel
                 x = lx;
                 for (i = 0; i <= iStep; i++)
                 {
-                    pts[i].X = (float)(rc.Left + width * i / iStep);
+                    pts[i].X = (float)(rc.Left + (width - dxspace) / 2 + dxspace * i / iStep);
                     ydata[i] = dnorm(x);
                     if (i == 0 || ydata[i] > dmaxY)
                         dmaxY = ydata[i];
@@ -1770,8 +1770,9 @@ namespace SelleVel
             m_min = min;
             m_max = max;
             m_mostlikely = ml;
-            // The mode must lie within min..max. Otherwise the empty message is shown.
-            if (m_min <= m_mostlikely && m_max >= m_mostlikely)
+            // The mode must lie within min..max, and max must be above min. Otherwise the empty
+            // message is shown.
+            if (m_min <= m_mostlikely && m_max >= m_mostlikely && m_min < m_max)
             {
                 m_chartType = ChartType.Triangular;
             }
@@ -1803,7 +1804,7 @@ namespace SelleVel
             m_max = max;
             m_mostlikely = ml;
             m_lambda = lambda;
-            if (m_min <= m_mostlikely && m_max >= m_mostlikely)
+            if (m_min <= m_mostlikely && m_max >= m_mostlikely && m_min < m_max)
             {
                 m_chartType = ChartType.PERT;
             }
@@ -1939,8 +1940,10 @@ namespace SelleVel
         {
             base.OnPaint(pe);
 
-            // Painting only blits the buffer. All chart work happens in Draw.
-            m_graphics.Render(pe.Graphics);
+            // Painting only blits the buffer. All chart work happens in Draw. Under 2 px there is no
+            // buffer, and nothing is drawn.
+            if (m_graphics != null)
+                m_graphics.Render(pe.Graphics);
         }
 
         protected void OnEmbedClicked(EventArgs e)

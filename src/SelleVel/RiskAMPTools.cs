@@ -1678,163 +1678,168 @@ namespace SelleVel
             Application.EnableEvents = false;
             if (fScreenUpdating) ExcelUtility.ApplicationInvoke<object>(Application, "ScreenUpdating", true, false);
 
-            Excel.Worksheet origSheet = (Excel.Worksheet)Application.ActiveSheet;
-
-            // charts is reused across sheets and cleared at the end of each sheet, so only the
-            // current sheet's shapes are processed.
-            List<Excel.Shape> charts = new List<Excel.Shape>();
-
-            foreach (object o in Application.Sheets)
+            try
             {
-                Excel.Worksheet workSheet = o as Excel.Worksheet;
-                if (workSheet != null)
+                Excel.Worksheet origSheet = (Excel.Worksheet)Application.ActiveSheet;
+
+                // charts is reused across sheets and cleared at the end of each sheet, so only the
+                // current sheet's shapes are processed.
+                List<Excel.Shape> charts = new List<Excel.Shape>();
+
+                foreach (object o in Application.Sheets)
                 {
-                    ExcelUtility._SheetInvoke<object>(workSheet, "Activate");
-                    object origSheetRange = ExcelUtility.ApplicationInvoke<object>(Application, "Selection");
-                    foreach (Excel.Shape s in workSheet.Shapes)
+                    Excel.Worksheet workSheet = o as Excel.Worksheet;
+                    if (workSheet != null)
                     {
-                        if (s.Name != null && s.Name.StartsWith(RiskAMPTools.DEFAULT_CHART_NAME))
+                        ExcelUtility._SheetInvoke<object>(workSheet, "Activate");
+                        object origSheetRange = ExcelUtility.ApplicationInvoke<object>(Application, "Selection");
+                        foreach (Excel.Shape s in workSheet.Shapes)
                         {
-                            charts.Add(s);
-                        }
-                    }
-
-                    // Iterate in the natural order so the Z order is maintained.
-                    for (i = 0; i < charts.Count; i++)
-                    {
-                        Excel.Shape chart = charts[i];
-                        if (chart.AlternativeText != null)
-                        {
-                            float[] OldRect = new float[4];
-                            string name = chart.Name;
-                            string alt = chart.AlternativeText;
-                            OldRect[0] = chart.Left;
-                            OldRect[1] = chart.Top;
-                            OldRect[2] = chart.Width;
-                            OldRect[3] = chart.Height;
-                            int iZ = chart.ZOrderPosition;
-
-                            string[] options = alt.Split('\n');
-                            //options[0] - QuickView or Correlation
-                            //options[1] - range for QuickView or range 1 for Correlation
-                            //options[2] - range 2 for Correlation or chart options for QuickView
-                            //options[3] - chart options for Correlation
-                            if (options.Length > 2)
+                            if (s.Name != null && s.Name.StartsWith(RiskAMPTools.DEFAULT_CHART_NAME))
                             {
-                                options[0] = options[0].Trim();
-                                if (options[0].ToLower().Equals("quickview"))
+                                charts.Add(s);
+                            }
+                        }
+
+                        // Iterate in the natural order so the Z order is maintained.
+                        for (i = 0; i < charts.Count; i++)
+                        {
+                            Excel.Shape chart = charts[i];
+                            if (chart.AlternativeText != null)
+                            {
+                                float[] OldRect = new float[4];
+                                string name = chart.Name;
+                                string alt = chart.AlternativeText;
+                                OldRect[0] = chart.Left;
+                                OldRect[1] = chart.Top;
+                                OldRect[2] = chart.Width;
+                                OldRect[3] = chart.Height;
+                                int iZ = chart.ZOrderPosition;
+
+                                string[] options = alt.Split('\n');
+                                //options[0] - QuickView or Correlation
+                                //options[1] - range for QuickView or range 1 for Correlation
+                                //options[2] - range 2 for Correlation or chart options for QuickView
+                                //options[3] - chart options for Correlation
+                                if (options.Length > 2)
                                 {
-                                    options[1] = options[1].Trim();
-                                    Excel.Range rng1 = null;
-                                    try
+                                    options[0] = options[0].Trim();
+                                    if (options[0].ToLower().Equals("quickview"))
                                     {
-                                        rng1 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[1]);
+                                        options[1] = options[1].Trim();
+                                        Excel.Range rng1 = null;
+                                        try
+                                        {
+                                            rng1 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[1]);
+                                        }
+                                        catch { }
+                                        TranslateLocalName(ref options[1], workSheet);
+                                        DrawQuickView(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], rng1, options[2]);
+
+                                        m_chartManager.Chart.CopyImageToClipboard();
+                                        chart.Delete();
+
+                                        chart = PasteShape(workSheet);
+                                        if (chart != null)
+                                        {
+                                            chart.Name = name;
+                                            chart.AlternativeText = alt;
+                                            chart.Left = (float)OldRect[0];
+                                            chart.Top = (float)OldRect[1];
+                                            chart.Width = (float)OldRect[2];
+                                            chart.Height = (float)OldRect[3];
+                                            while (chart.ZOrderPosition > iZ) // Chart list maintained in natural order
+                                            {
+                                                chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
+                                            }
+                                            while (chart.ZOrderPosition < iZ)
+                                            {
+                                                chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
+                                            }
+                                        }
                                     }
-                                    catch { }
-                                    TranslateLocalName(ref options[1], workSheet);
-                                    DrawQuickView(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], rng1, options[2]);
-
-                                    m_chartManager.Chart.CopyImageToClipboard();
-                                    chart.Delete();
-
-                                    chart = PasteShape(workSheet);
-                                    if (chart != null)
+                                    else if (options.Length > 2 && options[0].ToLower().Equals("correlation"))
                                     {
-                                        chart.Name = name;
-                                        chart.AlternativeText = alt;
-                                        chart.Left = (float)OldRect[0];
-                                        chart.Top = (float)OldRect[1];
-                                        chart.Width = (float)OldRect[2];
-                                        chart.Height = (float)OldRect[3];
-                                        while (chart.ZOrderPosition > iZ) // Chart list maintained in natural order
+                                        options[1] = options[1].Trim();
+                                        options[2] = options[2].Trim();
+                                        Excel.Range rng1 = null, rng2 = null;
+                                        try
                                         {
-                                            chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
+                                            rng1 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[1]);
+                                            rng2 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[2]);
                                         }
-                                        while (chart.ZOrderPosition < iZ)
+                                        catch { }
+
+                                        TranslateLocalName(ref options[1], workSheet);
+                                        TranslateLocalName(ref options[2], workSheet);
+                                        DrawCorrelation(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], options[2], rng1, rng2, options[3]);
+
+                                        m_chartManager.Chart.CopyImageToClipboard();
+
+                                        // If the correlation picture being replaced is the selection,
+                                        // the reference is cleared before Delete and pointed at the
+                                        // new picture afterwards. The quick-view branch does not do
+                                        // this.
+                                        sheetAC = false;
+                                        if (origSheetRange == (object)chart) { sheetAC = true; origSheetRange = null; }
+                                        if (oriRange == (object)chart) { origAC = true; oriRange = null; }
+
+                                        chart.Delete();
+
+                                        chart = PasteShape(workSheet);
+                                        if (chart != null)
                                         {
-                                            chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
+                                            chart.Name = name;
+                                            chart.AlternativeText = alt;
+                                            chart.Left = (float)OldRect[0];
+                                            chart.Top = (float)OldRect[1];
+                                            chart.Width = (float)OldRect[2];
+                                            chart.Height = (float)OldRect[3];
+                                            while (chart.ZOrderPosition > iZ)
+                                            {
+                                                chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
+                                            }
+                                            while (chart.ZOrderPosition < iZ)
+                                            {
+                                                chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
+                                            }
+                                            if (sheetAC) { origSheetRange = chart; sheetAC = false; }
+                                            if (origAC) { oriRange = chart; origAC = false; }
                                         }
-                                    }
-                                }
-                                else if (options.Length > 2 && options[0].ToLower().Equals("correlation"))
-                                {
-                                    options[1] = options[1].Trim();
-                                    options[2] = options[2].Trim();
-                                    Excel.Range rng1 = null, rng2 = null;
-                                    try
-                                    {
-                                        rng1 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[1]);
-                                        rng2 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[2]);
-                                    }
-                                    catch { }
-
-                                    TranslateLocalName(ref options[1], workSheet);
-                                    TranslateLocalName(ref options[2], workSheet);
-                                    DrawCorrelation(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], options[2], rng1, rng2, options[3]);
-
-                                    m_chartManager.Chart.CopyImageToClipboard();
-
-                                    // If the correlation picture being replaced is the selection,
-                                    // the reference is cleared before Delete and pointed at the
-                                    // new picture afterwards. The quick-view branch does not do
-                                    // this.
-                                    sheetAC = false;
-                                    if (origSheetRange == (object)chart) { sheetAC = true; origSheetRange = null; }
-                                    if (oriRange == (object)chart) { origAC = true; oriRange = null; }
-
-                                    chart.Delete();
-
-                                    chart = PasteShape(workSheet);
-                                    if (chart != null)
-                                    {
-                                        chart.Name = name;
-                                        chart.AlternativeText = alt;
-                                        chart.Left = (float)OldRect[0];
-                                        chart.Top = (float)OldRect[1];
-                                        chart.Width = (float)OldRect[2];
-                                        chart.Height = (float)OldRect[3];
-                                        while (chart.ZOrderPosition > iZ)
-                                        {
-                                            chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
-                                        }
-                                        while (chart.ZOrderPosition < iZ)
-                                        {
-                                            chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
-                                        }
-                                        if (sheetAC) { origSheetRange = chart; sheetAC = false; }
-                                        if (origAC) { oriRange = chart; origAC = false; }
                                     }
                                 }
                             }
                         }
-                    }
-                    charts.Clear();
+                        charts.Clear();
 
-                    try
-                    {
-                        // The saved selection is cast to Range. When it was a picture, the cast
-                        // throws and is ignored.
-                        Excel.Range rng = (Excel.Range)origSheetRange;
-                        ExcelUtility.RangeInvoke<object>(rng, "Select");
+                        try
+                        {
+                            // The saved selection is cast to Range. When it was a picture, the cast
+                            // throws and is ignored.
+                            Excel.Range rng = (Excel.Range)origSheetRange;
+                            ExcelUtility.RangeInvoke<object>(rng, "Select");
+                        }
+                        catch { }
                     }
-                    catch { }
                 }
-            }
 
-            try
+                try
+                {
+                    Excel.Range rng = (Excel.Range)oriRange;
+                    ExcelUtility.RangeInvoke<object>(rng, "Select");
+                }
+                catch { }
+                ExcelUtility._SheetInvoke<object>(origSheet, "Activate");
+            }
+            finally
             {
-                Excel.Range rng = (Excel.Range)oriRange;
-                ExcelUtility.RangeInvoke<object>(rng, "Select");
+                // Restore our state
+                if (fScreenUpdating) ExcelUtility.ApplicationInvoke<object>(Application, "ScreenUpdating", true, fScreenUpdating);
+
+                // Restart Events if they were running before.
+                if (origEvents)
+                    Application.EnableEvents = origEvents;
             }
-            catch { }
-            ExcelUtility._SheetInvoke<object>(origSheet, "Activate");
-
-            // Restore our state
-            if (fScreenUpdating) ExcelUtility.ApplicationInvoke<object>(Application, "ScreenUpdating", true, fScreenUpdating);
-
-            // Restart Events if they were running before.
-            if (origEvents)
-                Application.EnableEvents = origEvents;
         }
 
         /// <summary>

@@ -130,6 +130,14 @@ namespace SelleVel.Tests
                     Assert.Equal(210, qv.Height, 0);
                     Assert.Equal(alt, qv.AlternativeText);
                     Assert.Equal(cvId, Chart(host, "RiskAMP Chart 1").ID);
+
+                    // Shrunk under 2 px the chart cannot be drawn: painting it, the refresh and a simulation
+                    // leave the application as they found it
+                    host.Execute("resize RiskAMP Chart 1 1");
+                    Ui.Pump(1300);
+                    Record.Exception(() => host.Execute("menu Run Simulation"));
+                    Assert.True(host.App.EnableEvents);
+                    Assert.True(host.App.ScreenUpdating);
                 }
                 finally { host.Quit(); }
             });

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ExcelExtensions;
@@ -22,6 +23,18 @@ namespace SelleVel.Tests
         static double Number(object form, string label) { return double.Parse(Text(form, label).TrimEnd('%')); }
 
         static ChartType Chart(object form) { return Ui.Field<RAMPChartCtl>(form, "chart").chartType; }
+
+        // The chart as the user sees it
+        static Bitmap Picture(object form)
+        {
+            RAMPChartCtl chart = Ui.Field<RAMPChartCtl>(form, "chart");
+            Bitmap picture = new Bitmap(chart.Width, chart.Height);
+            chart.DrawToBitmap(picture, new Rectangle(0, 0, chart.Width, chart.Height));
+            return picture;
+        }
+
+        // The chart's blue line or fill, not the gray and black of its frame, grid and text
+        static bool Blue(Color c) { return c.B - c.R > 20; }
 
         // Types into a RefEdit's box, as the user does
         static void Enter(object form, string refEdit, string text)
@@ -70,6 +83,22 @@ namespace SelleVel.Tests
                     host.Execute("select B2");
                     d = Open<InsertDistribution>(host, "Insert Random Distribution");
                     Enter(d, "reTriangularMax", "7");
+                    // Min, mode and max all alike leave no range to draw
+                    Enter(d, "reTriangularMin", "2");
+                    Enter(d, "reTriangularMax", "2");
+                    Assert.Equal(ChartType.None, Chart(d));
+
+                    // Beta spans 0 to 1 whatever the last chart's minimum was: Beta(2, 2)'s mean marker stands in
+                    // the middle, above the curve
+                    Click(d, "linkBeta");
+                    Ui.Pump(50);
+                    Bitmap p = Picture(d);
+                    Assert.Contains(Enumerable.Range(5, p.Height / 10 - 10).SelectMany(y => Enumerable.Range(p.Width / 2 - 1, 3).Select(x => p.GetPixel(x, y))), c => c.R < 240);
+
+                    Click(d, "linkPERT");
+                    Enter(d, "rePERTMin", "0");
+                    Enter(d, "rePERTMax", "0");
+                    Assert.Equal(ChartType.None, Chart(d));
                     Ui.Field<Button>(d, "buttonCancel").PerformClick();
                     Assert.False(d.Visible);
                     Assert.Equal("=TriangularValue( C1, 2, 9 )", host.App["B2", Type.Missing].Formula);
@@ -193,6 +222,12 @@ namespace SelleVel.Tests
                     host.Execute("select B2");
                     InsertDistribution d = Open<InsertDistribution>(host, "Insert Random Distribution");
                     Assert.Equal("=NormalValue( 0, 1 )", Text(d, "tbFormula"));
+                    // The curve spans the inner 85%, as the gridlines and the scale do: at the +1 gridline it stands
+                    // at exp(-1/2) of its peak
+                    Bitmap p = Picture(d);
+                    int x = (int)Math.Round(p.Width * (0.075 + 0.85 * 5.5 / 9)), axis = (int)(p.Height * 0.9);
+                    int top = Enumerable.Range(0, axis).First(y => Blue(p.GetPixel(x, y)));
+                    Assert.InRange((axis - top) / (p.Height * 0.8), 0.57, 0.64);
                     Enter(d, "reNormalMax", "5");
                     Assert.Equal("=TruncatedNormalValue( 0, 1, , 5 )", Text(d, "tbFormula"));
                     Enter(d, "reNormalMax", " ");
@@ -221,6 +256,7 @@ namespace SelleVel.Tests
                         Tuple.Create(new[] { 10, 2.3, 4, 16 }, "General", "10.00 2.30 4.00 16.00"),   // one place widens to two
                         Tuple.Create(new[] { 0.123, 20, -30, 40 }, "0.00", "0.12 20.00 -30.00 40.00"), // a later value adds places
                         Tuple.Create(new[] { 0.1, 0.02, 0.036, 0.164 }, "0.0%", "10.0% 2.0% 3.6% 16.4%"),
+                        Tuple.Create(new[] { 1, 1e-17, 1, 1 }, "General", "1.000000000000000 0.000000000000000 1.000000000000000 1.000000000000000"), // noise: 15 places at most
                     };
                     foreach (var c in cases)
                     {

@@ -13,10 +13,15 @@ namespace SelleVel.Tests
     public static class Ui
     {
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        static Exception unhandled; // what the message loop caught, as Excel would have crashed on it
 
         static Ui()
         {
-            var t = new Thread(() => { foreach (var a in queue.GetConsumingEnumerable()) a(); });
+            var t = new Thread(() =>
+            {
+                Application.ThreadException += (s, e) => unhandled = e.Exception;
+                foreach (var a in queue.GetConsumingEnumerable()) a();
+            });
             t.IsBackground = true;
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
@@ -27,7 +32,11 @@ namespace SelleVel.Tests
             Exception error = null;
             using (var done = new ManualResetEventSlim())
             {
-                queue.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                queue.Add(() =>
+                {
+                    unhandled = null;
+                    try { body(); if (unhandled != null) throw unhandled; } catch (Exception e) { error = e; } finally { done.Set(); }
+                });
                 done.Wait();
             }
             if (error != null) throw new Exception(error.Message, error);
