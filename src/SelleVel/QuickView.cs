@@ -279,9 +279,6 @@ namespace SelleVel
 				chart.ChartProperties = strProps;
 			}
 			
-			//	Turn on the histogram flag.
-			chart.Flags |= (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_HISTOGRAM;
-
 			if (chart.Flags == 0)
 			{
 				//	Defaults to Histogram, Border and Percentiles
@@ -290,6 +287,9 @@ namespace SelleVel
 					RAMPChartCtl.QuickViewFlags.FLAG_ADD_BORDER |
 					RAMPChartCtl.QuickViewFlags.FLAG_SHOW_PCT_ENABLED);
 			}
+			//	Turn on the histogram flag.
+			chart.Flags |= (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_HISTOGRAM;
+
 			if ((chart.Flags & (
 				(int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_HISTOGRAM |
 				(int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_CUMULATIVE)) == 0)

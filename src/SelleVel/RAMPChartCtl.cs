@@ -146,8 +146,10 @@ namespace SelleVel
             m_context = BufferedGraphicsManager.Current;
             m_context.MaximumBuffer = new Size(this.Width + 1, this.Height + 1);
             // The back buffer must exist before Draw, which writes to it.
-            m_graphics = m_context.Allocate(CreateGraphics(),
+            Graphics graphics = CreateGraphics();
+            m_graphics = m_context.Allocate(graphics,
                 new Rectangle(0, 0, this.Size.Width, this.Size.Height));
+            graphics.Dispose();
 
             Draw();
 
@@ -297,8 +299,10 @@ namespace SelleVel
                 m_shapeBrush = new SolidBrush(clrFill);
                 m_textBrush = new SolidBrush(clrText);
             }
-            // The handler is detached so the dialog no longer refers to this control.
+            // The handler is detached so the dialog no longer refers to this control, and the
+            // dialog is disposed.
             p.ApplyChanges -= new RAMPChartProperties.ApplyHandler(ApplyChanges);
+            p.Dispose();
 
             Draw();
             this.Invalidate();
@@ -393,8 +397,12 @@ namespace SelleVel
             // Under 2 px no buffer is made. Draw checks the same limit.
             if (this.Width < 2 || this.Height < 2)
                 return;
-            m_graphics = m_context.Allocate(CreateGraphics(),
+            // The buffer is rendered onto the paint event's Graphics, so the window's Graphics
+            // is needed only while the buffer is made.
+            Graphics graphics = CreateGraphics();
+            m_graphics = m_context.Allocate(graphics,
                 new Rectangle(0, 0, this.Size.Width, this.Size.Height));
+            graphics.Dispose();
             Draw();
             this.Invalidate();
         }
@@ -568,6 +576,7 @@ namespace SelleVel
 
                 graphics.FillEllipse(brush, ((float)(dx - 1)), ((float)(dy - 1)), 3, 3);
             }
+            brush.Dispose();
 
             fmt = string.Format("n = {0}, Coefficient of correlation: {1:#0.000}", m_dDataSet1.Length, dCoeffCorr);
             // m_stringFmt is shared by all drawing methods, so each one sets both alignments
@@ -729,7 +738,6 @@ namespace SelleVel
                 }
                 pts1[iStep + 1].X = pts1[iStep].X;
                 pts1[iStep + 1].Y = (float)(rc.Bottom - (height - yspace) / 2);
-                graphics.FillPolygon(m_shapeBrush, pts1);
             }
 
             if (pts1 != null)
@@ -842,33 +850,35 @@ namespace SelleVel
             // pixels.
             Font f = new Font(m_fontFamily, (float)m_dFontSize, FontStyle.Regular, GraphicsUnit.Point);
             SolidBrush brush = new SolidBrush(Color.DarkGray);
-            if (graphics.MeasureString(EmptyMessage, f).Width >= rc.Width - 10)
+            // The line break goes into a copy, so a wider chart later shows the message whole.
+            string message = EmptyMessage;
+            if (graphics.MeasureString(message, f).Width >= rc.Width - 10)
             {
                 // search for last instance of a space (or hyphen)
                 // insert CR LF
-                int pos = EmptyMessage.LastIndexOf(' ');
+                int pos = message.LastIndexOf(' ');
                 if (pos <= 0)
                 {
-                    pos = EmptyMessage.LastIndexOf('-');
+                    pos = message.LastIndexOf('-');
                     if (pos <= 0)
                     {
-                        pos = EmptyMessage.LastIndexOf(';');
+                        pos = message.LastIndexOf(';');
                     }
                     if (pos <= 0)
                     {
-                        pos = EmptyMessage.LastIndexOf('!');
+                        pos = message.LastIndexOf('!');
                     }
                     if (pos > 0)
                     {
-                        EmptyMessage = EmptyMessage.Substring(0, pos) + "\r\n" + EmptyMessage.Substring(pos + 1);
+                        message = message.Substring(0, pos) + "\r\n" + message.Substring(pos + 1);
                     }
                 }
                 else
                 {
-                    EmptyMessage = EmptyMessage.Substring(0, pos) + "\r\n" + EmptyMessage.Substring(pos + 1);
+                    message = message.Substring(0, pos) + "\r\n" + message.Substring(pos + 1);
                 }
             }
-            graphics.DrawString(EmptyMessage, f, brush, rc.Width / 2, rc.Height / 2, m_stringFmt);
+            graphics.DrawString(message, f, brush, rc.Width / 2, rc.Height / 2, m_stringFmt);
             f.Dispose();
             brush.Dispose();
         }
@@ -1290,12 +1300,13 @@ namespace SelleVel
 
             // With every value equal, dt would be 0 and every index would divide by zero. The
             // range is widened by half the bucket count on each side; with 10 buckets, 5 becomes
-            // 0..10. The widened range stays in m_min and m_max after this call.
-            if (m_max == m_min)
+            // 0..10. The widened range stays in m_min and m_max after this call, so a redraw
+            // tests the sorted data's ends and widens from them again.
+            if (m_dDataSet1[0] == m_dDataSet1[m_dDataSet1.Length - 1])
             {
                 fReset = true;
-                m_min -= m_iHistogramBuckets / 2;
-                m_max += m_iHistogramBuckets / 2;
+                m_min = m_dDataSet1[0] - m_iHistogramBuckets / 2;
+                m_max = m_dDataSet1[0] + m_iHistogramBuckets / 2;
             }
 
             dt = (m_max - m_min) / m_iHistogramBuckets;
@@ -1587,7 +1598,7 @@ namespace SelleVel
             }
 
             graphics.DrawLine(m_blackPen, (float)rc.Left, (float)yp, (float)rc.Right, (float)yp);
-
+            dPen.Dispose();
         }
 
         private void DrawUniformInternal(Graphics graphics, Rectangle rc)
@@ -1878,8 +1889,6 @@ namespace SelleVel
         /// </summary>
         private void Draw()
         {
-            Brush whiteBrush = new SolidBrush(Color.White);
-            Pen blackPen = new Pen(Color.Black);
             Rectangle rect = new Rectangle(0, 0, Size.Width - 1, Size.Height - 1);
 
             // This returns before m_graphics is touched. Resize leaves m_graphics null when the
@@ -1888,8 +1897,12 @@ namespace SelleVel
             {
                 return;
             }
+            Brush whiteBrush = new SolidBrush(Color.White);
+            Pen blackPen = new Pen(Color.Black);
             m_graphics.Graphics.FillRectangle(whiteBrush, rect);
             m_graphics.Graphics.DrawRectangle(blackPen, rect);
+            whiteBrush.Dispose();
+            blackPen.Dispose();
             // The frame is drawn 1 px inside the edges, then the charts get the full size and draw
             // their own border.
             rect = new Rectangle(0, 0, Size.Width, Size.Height);
@@ -2122,6 +2135,18 @@ namespace SelleVel
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                // The back buffer, pens, brushes and font are this control's own.
+                if (m_graphics != null)
+                    m_graphics.Dispose();
+                m_pen.Dispose();
+                m_blackPen.Dispose();
+                m_grayPen.Dispose();
+                m_shapeBrush.Dispose();
+                m_textBrush.Dispose();
+                m_font.Dispose();
             }
             base.Dispose(disposing);
         }

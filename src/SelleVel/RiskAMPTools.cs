@@ -238,28 +238,36 @@ namespace SelleVel
                 // timer refresh cannot redraw charts mid-run. Reference cells are registered
                 // before the run, and every chart is redrawn afterwards.
                 case BASE_PARAMETER_ID:
-                    // LockChartUpdates(true) must always be paired with LockChartUpdates(false).
-                    // If the macro throws, the mutex stays held and the timer refresh will block
-                    // on it.
+                    // LockChartUpdates(true) must always be paired with LockChartUpdates(false),
+                    // so the unlock runs even when the macro or the redraw throws.
                     LockChartUpdates(true);
-                    GetActiveChartRefs();
-                    RunMacro("RunSimulation");
-                    UpdateActiveCharts();
-                    LockChartUpdates(false);
+                    try
+                    {
+                        GetActiveChartRefs();
+                        RunMacro("RunSimulation");
+                        UpdateActiveCharts();
+                    }
+                    finally { LockChartUpdates(false); }
                     break;
                 case BASE_PARAMETER_ID + 1:
                     LockChartUpdates(true);
-                    GetActiveChartRefs();
-                    RunMacro("RunSimulationAgain");
-                    UpdateActiveCharts();
-                    LockChartUpdates(false);
+                    try
+                    {
+                        GetActiveChartRefs();
+                        RunMacro("RunSimulationAgain");
+                        UpdateActiveCharts();
+                    }
+                    finally { LockChartUpdates(false); }
                     break;
                 case BASE_PARAMETER_ID + 2:
                     LockChartUpdates(true);
-                    GetActiveChartRefs();
-                    RunMacro("RePlaySimulation");
-                    UpdateActiveCharts();
-                    LockChartUpdates(false);
+                    try
+                    {
+                        GetActiveChartRefs();
+                        RunMacro("RePlaySimulation");
+                        UpdateActiveCharts();
+                    }
+                    finally { LockChartUpdates(false); }
                     break;
                 case BASE_PARAMETER_ID + 3:
                     RunMacro("RiskAMPChartWizard");
@@ -636,8 +644,9 @@ namespace SelleVel
                 // Normalize leads into edit: it sets the edit flag, so the next tick shows the
                 // context popup. The interval stays short until then.
                 g_editCurrentFlag = true;
-                // Send the escape key to ensure target cell is in edit mode
-                Application.SendKeys("{ESC}", missing);
+                // Finish the click whose mouse up the hook swallowed, with the cached extra info,
+                // and send the escape key to ensure target cell is in edit mode
+                Normalize2003Click(dwCachedInfo);
             }
             else if (g_checkCurrentFlag)
             {
@@ -858,8 +867,8 @@ namespace SelleVel
             {
                 // Skip the chart if we hit this - we need to properly wrap the COM calls with the Utility functions
             }
-            UpdateActiveCharts();
-            LockChartUpdates(false);
+            try { UpdateActiveCharts(); }
+            finally { LockChartUpdates(false); }
         }
 
         // Callback to insert the desired equation as a formula
@@ -1049,7 +1058,7 @@ namespace SelleVel
 
             string sEmptyMessage = m_chartManager.Chart.EmptyMessage;
             // Only the second assignment takes effect. The saved message is restored at the end,
-            // on both normal and exception exits.
+            // on normal, early and exception exits.
             m_chartManager.Chart.EmptyMessage = "Missing or invalid data\nHave you run a simulation?";
             m_chartManager.Chart.EmptyMessage = "Missing or invalid data\nRun a simulation to collect data";
 
@@ -1263,8 +1272,10 @@ namespace SelleVel
                     fScreenUpdate = false;
                 }
             }
-
-            m_chartManager.Chart.EmptyMessage = sEmptyMessage;
+            finally
+            {
+                m_chartManager.Chart.EmptyMessage = sEmptyMessage;
+            }
         }
 
         // Called by update check timer, also uses the chart manager
