@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using Msxl = Microsoft.Office.Interop.Excel;
-using Extensions = ExcelExtensions;
 using System.Globalization;
 
 namespace ExcelExtensions {
@@ -42,14 +41,14 @@ namespace ExcelExtensions {
                 // the member kind that reflection lists first decides the behaviour.
                 case MemberTypes.Method:
                     //Determine method's number of parameters
-                    MethodInfo MethodResult = ObjType.GetMethod(MethodName, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public); NumOfParams = MethodResult.GetParameters().Length;
+                    NumOfParams = ObjType.GetMethod(MethodName, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public).GetParameters().Length;
                     Behavior = BindingFlags.InvokeMethod;
                     break;
                 // The index parameters are the property's arguments, such as a cell address. A
                 // plain property has none, so a get call sends an empty argument array.
                 case MemberTypes.Property:
                     //Determine Property's number of parameters
-                    PropertyInfo PropertyResult = ObjType.GetProperty(MethodName, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public); NumOfParams = PropertyResult.GetIndexParameters().Length;
+                    NumOfParams = ObjType.GetProperty(MethodName, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public).GetIndexParameters().Length;
                     //Determine whether Get or Sets property
                     if (SetProp == true) {
                         // SetProp is ignored for methods. A method is always invoked whatever the

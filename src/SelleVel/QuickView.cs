@@ -14,7 +14,7 @@ namespace SelleVel
 		private const string QVKEY_PROPERTIES = "QVProperties";
 		private const string QVKEY_VALUES = "QVValues";
 		private const string QVKEY_BORDER = "QVBorder";
-		private const string QVKEY_PERCENTAGES = "QVPct";
+		private const string QVKEY_PERCENTILES = "QVPct";
 		#endregion
 
 		#region Delegates
@@ -361,8 +361,8 @@ namespace SelleVel
 		#region QuickView_Load
 		private void QuickView_Load(object sender, EventArgs e)
 		{
-			DrawBorders = (((int)(chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_BORDER)) != 0);
-			ShowPercentiles = (((int)(chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_SHOW_PCT_ENABLED)) != 0);
+			DrawBorders = ((chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_BORDER) != 0);
+			ShowPercentiles = ((chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_SHOW_PCT_ENABLED) != 0);
 			// Percentiles and values are mutually exclusive. When both flags are set, percentiles
 			// win.
 			if (ShowPercentiles)
@@ -371,11 +371,11 @@ namespace SelleVel
 			}
 			else
 			{
-				ShowValues = (((int)(chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_VALUES)) != 0);
+				ShowValues = ((chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_VALUES) != 0);
 			}
-			Histogram = (((int)(chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_HISTOGRAM)) != 0);
-			Curve = (((int)(chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_CURVE)) != 0);
-			Cumulative = (((int)(chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_CUMULATIVE)) != 0);
+			Histogram = ((chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_HISTOGRAM) != 0);
+			Curve = ((chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_CURVE) != 0);
+			Cumulative = ((chart.Flags & (int)RAMPChartCtl.QuickViewFlags.FLAG_ADD_CUMULATIVE) != 0);
 		}
 		#endregion
 		#endregion
@@ -414,7 +414,7 @@ namespace SelleVel
 			e.Cancel = true;
 			Settings.SetInt(QVKEY_VALUES, ShowValues ? 1 : 0);
 			Settings.SetInt(QVKEY_BORDER, DrawBorders ? 1 : 0);
-			Settings.SetInt(QVKEY_PERCENTAGES, ShowPercentiles ? 1 : 0);
+			Settings.SetInt(QVKEY_PERCENTILES, ShowPercentiles ? 1 : 0);
 			SaveChartProperties();
 			this.Hide();
 		}
@@ -514,25 +514,25 @@ namespace SelleVel
 
 			// This builds a composite format string. Example: iPlaces = 3 without a percent sign
 			// gives "{0:0.000}".
-			string strTest = "{0:0";
+			string strFormat = "{0:0";
 			if (iPlaces > 0)
 			{
-				strTest += ".";
+				strFormat += ".";
 
 				for (int i = 0; i < iPlaces; i++)
 				{
-					strTest += "0";
+					strFormat += "0";
 				}
 			}
 			if (cellFormat.IndexOf('%') >= 0)
 			{
-				strTest += "%";
+				strFormat += "%";
 			}
-			strTest += "}";
-			lMax.Text = string.Format(strTest, dMax);
-			lMin.Text = string.Format(strTest, dMin);
-			lMean.Text = string.Format(strTest, dMean);
-			lSD.Text = string.Format(strTest, dSD);
+			strFormat += "}";
+			lMax.Text = string.Format(strFormat, dMax);
+			lMin.Text = string.Format(strFormat, dMin);
+			lMean.Text = string.Format(strFormat, dMean);
+			lSD.Text = string.Format(strFormat, dSD);
 			tableData.Visible = true;
 		}
 		#endregion
@@ -688,8 +688,8 @@ namespace SelleVel
 			Globals.ToolsInstance.UpdateQuickView();
 		}
 		#endregion
-		#region linkLabel2_LinkClicked
-		private void linkLabel2_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		#region linkEmbed_LinkClicked
+		private void linkEmbed_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			EmbedActiveChart();
 		}
@@ -783,7 +783,7 @@ namespace SelleVel
 			this.linkEmbed.TabIndex = 15;
 			this.linkEmbed.TabStop = true;
 			this.linkEmbed.Text = "Embed this graph as an Active Chart in your spreadsheet";
-			this.linkEmbed.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel2_LinkClicked);
+			this.linkEmbed.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkEmbed_LinkClicked);
 			// 
 			// cbCumulative
 			// 
