@@ -40,12 +40,12 @@ namespace SelleVel
 
             Application = null;
 
-            FormClosing -= NewInsertForm_FormClosing;
+            FormClosing -= InsertDistribution_FormClosing;
 
             Close();
         }
 
-        #region Form Starup and Settings
+        #region Form Startup and Settings
 
         /// <summary>
         /// Save chart properties between uses
@@ -79,9 +79,9 @@ namespace SelleVel
                 fcArgumentSeparator = ';';
             }
 
-            // The delegates are built once here. ShowPanel passes sphDelgate to BeginInvoke on
+            // The delegates are built once here. ShowPanel passes showPanelDelegate to BeginInvoke on
             // every panel change.
-            sphDelgate = new ShowPanelHandler(ShowPanelHandlerMethod);
+            showPanelDelegate = new ShowPanelHandler(ShowPanelHandlerMethod);
             delegateStartup = new SetStartupValues(SetStartupValuesMethod);
 
             chart.EmbedOptionVisible = false;
@@ -96,10 +96,10 @@ namespace SelleVel
                 chart.ChartProperties = state;
             }
 
-            FormClosing += NewInsertForm_FormClosing;
+            FormClosing += InsertDistribution_FormClosing;
         }
 
-        public ShowPanelHandler sphDelgate;
+        public ShowPanelHandler showPanelDelegate;
 
         public SetStartupValues delegateStartup;
 
@@ -211,8 +211,7 @@ namespace SelleVel
         private void UpdateFormulaUniform()
         {
             // With ',' as separator this produces "=UniformValue( 0, 1 )" for the defaults.
-            string formula = String.Format("=UniformValue( {0}{1} {2} )", reUniformMin.Address, fcArgumentSeparator, reUniformMax.Address);
-            tbFormula.Text = formula;
+            tbFormula.Text = String.Format("=UniformValue( {0}{1} {2} )", reUniformMin.Address, fcArgumentSeparator, reUniformMax.Address);
             chart.DrawUniform(Convert.ToDouble(lUniformMin.Text.Substring(2)), Convert.ToDouble(lUniformMax.Text.Substring(2)));
             chart.Invalidate();
         }
@@ -231,8 +230,7 @@ namespace SelleVel
 
         private void UpdateFormulaBeta()
         {
-            string formula = String.Format("=BetaValue( {0}{1} {2} )", reBetaW.Address, fcArgumentSeparator, reBetaV.Address);
-            tbFormula.Text = formula;
+            tbFormula.Text = String.Format("=BetaValue( {0}{1} {2} )", reBetaW.Address, fcArgumentSeparator, reBetaV.Address);
             chart.DrawBeta(Convert.ToDouble(lBetaW.Text.Substring(2)), Convert.ToDouble(lBetaV.Text.Substring(2)));
             chart.Invalidate();
         }
@@ -259,8 +257,7 @@ namespace SelleVel
         {
             // Argument order is min, most likely, max, which is the order ParseCurrentFormula
             // reads them back in.
-            string formula = string.Format("=TriangularValue( {0}{1} {2}{3} {4} )", reTriangularMin.Address, fcArgumentSeparator, reTriangularML.Address, fcArgumentSeparator, reTriangularMax.Address);
-            tbFormula.Text = formula;
+            tbFormula.Text = string.Format("=TriangularValue( {0}{1} {2}{3} {4} )", reTriangularMin.Address, fcArgumentSeparator, reTriangularML.Address, fcArgumentSeparator, reTriangularMax.Address);
             chart.DrawTriangular(Convert.ToDouble(lTriangularMin.Text.Substring(2)), Convert.ToDouble(lTriangularML.Text.Substring(2)), Convert.ToDouble(lTriangularMax.Text.Substring(2)));
             chart.Invalidate();
         }
@@ -384,9 +381,8 @@ namespace SelleVel
             if (! m.Success)
                 return tokens;
 
-            string tail = m.Groups[1].ToString();
-            char[] separators = new char[] { ',' };
-            tokens = tail.Split(separators);
+            string argumentText = m.Groups[1].ToString();
+            tokens = argumentText.Split(new char[] { ',' });
 
             for (int i = 0; i < tokens.Length; i++)
             {
@@ -538,7 +534,7 @@ namespace SelleVel
         /// Closing only hides the form, so its instance and argument state survive between uses.
         /// Cleanup detaches this handler so that its own Close really closes.
         /// </summary>
-        private void NewInsertForm_FormClosing(object sender, FormClosingEventArgs e)
+        private void InsertDistribution_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Cancel closing the form.
             e.Cancel = true;
@@ -554,22 +550,22 @@ namespace SelleVel
             // created anew.
             reTarget.AddressChanged -= reTargetHandler;
 
-            reTarget.ControllingSheet = (Excel.Worksheet) ( (Excel._Application) Application ).ActiveSheet;
+            reTarget.ControllingSheet = (Excel.Worksheet) Application.ActiveSheet;
             reTarget.Address = address;
 
             reTarget.AddressChanged += reTargetHandler;
 
             // All argument editors follow the sheet that was active when the target changed, so
             // relative references resolve against the same sheet as the target.
-            reNormalMax.ControllingSheet = reNormalMin.ControllingSheet = reNormalMean.ControllingSheet = reNormalSD.ControllingSheet = reBetaV.ControllingSheet = reBetaW.ControllingSheet = reUniformMax.ControllingSheet = reUniformMin.ControllingSheet = reTriangularMax.ControllingSheet = reTriangularMin.ControllingSheet = reTriangularML.ControllingSheet = rePERTLambda.ControllingSheet = rePERTMax.ControllingSheet = rePERTMin.ControllingSheet = rePERTML.ControllingSheet = (Excel.Worksheet) ( (Excel._Application) Application ).ActiveSheet;
+            reNormalMax.ControllingSheet = reNormalMin.ControllingSheet = reNormalMean.ControllingSheet = reNormalSD.ControllingSheet = reBetaV.ControllingSheet = reBetaW.ControllingSheet = reUniformMax.ControllingSheet = reUniformMin.ControllingSheet = reTriangularMax.ControllingSheet = reTriangularMin.ControllingSheet = reTriangularML.ControllingSheet = rePERTLambda.ControllingSheet = rePERTMax.ControllingSheet = rePERTMin.ControllingSheet = rePERTML.ControllingSheet = (Excel.Worksheet) Application.ActiveSheet;
         }
 
         public void SetTargetCell(string address)
         {
-            reTarget.ControllingSheet = (Excel.Worksheet) ( (Excel._Application) Application ).ActiveSheet;
+            reTarget.ControllingSheet = (Excel.Worksheet) Application.ActiveSheet;
             reTarget.Address = address;
 
-            reNormalMax.ControllingSheet = reNormalMin.ControllingSheet = reNormalMean.ControllingSheet = reNormalSD.ControllingSheet = reBetaV.ControllingSheet = reBetaW.ControllingSheet = reUniformMax.ControllingSheet = reUniformMin.ControllingSheet = reTriangularMax.ControllingSheet = reTriangularMin.ControllingSheet = reTriangularML.ControllingSheet = rePERTLambda.ControllingSheet = rePERTMax.ControllingSheet = rePERTMin.ControllingSheet = rePERTML.ControllingSheet = (Excel.Worksheet) ( (Excel._Application) Application ).ActiveSheet;
+            reNormalMax.ControllingSheet = reNormalMin.ControllingSheet = reNormalMean.ControllingSheet = reNormalSD.ControllingSheet = reBetaV.ControllingSheet = reBetaW.ControllingSheet = reUniformMax.ControllingSheet = reUniformMin.ControllingSheet = reTriangularMax.ControllingSheet = reTriangularMin.ControllingSheet = reTriangularML.ControllingSheet = rePERTLambda.ControllingSheet = rePERTMax.ControllingSheet = rePERTMin.ControllingSheet = rePERTML.ControllingSheet = (Excel.Worksheet) Application.ActiveSheet;
         }
 
         /// <summary>
@@ -609,7 +605,7 @@ namespace SelleVel
         /// </summary>
         public void ShowPanel(Control panel)
         {
-            BeginInvoke(sphDelgate, new object[] { panel });
+            BeginInvoke(showPanelDelegate, new object[] { panel });
         }
 
         #region Event Handlers
