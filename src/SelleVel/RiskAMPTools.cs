@@ -229,7 +229,7 @@ namespace SelleVel
             {
                 // A missing or non-numeric Parameter leaves id at 0, which matches no case, so the
                 // click is ignored.
-                id = int.Parse(((Office._CommandBarButton)Ctrl).Parameter);
+                id = int.Parse(Ctrl.Parameter);
             }
             catch { }
             switch (id)
@@ -539,9 +539,8 @@ namespace SelleVel
         // Callback function when a 2003 mouse button is released (handles shape Normalize when in-cell is still selected)
         public void Normalize2003Click(int dwExtraInfo)
         {
-            // Flag value 4 is passed to mouse_event, following the "mouse up" wording elsewhere.
-            // The cached dwExtraInfo is passed back with it.
-            mouse_event((uint)4, 0, 0, 0, new UIntPtr((uint)dwExtraInfo));
+            // Sends a mouse up (flag 4) with the cached dwExtraInfo.
+            mouse_event(4, 0, 0, 0, new UIntPtr((uint)dwExtraInfo));
             // Force the cell back into an edit state
             Application.SendKeys("{ESC}", true);
         }
@@ -606,7 +605,7 @@ namespace SelleVel
                     if (Globals.ToolsInstance.IsRAMPChartSelected(wParam, lParam))
                     {
                         // Simulate mouse up to clear mouse down for Ribbon formatting
-                        mouse_event((uint)4, (uint)0, (uint)0, (uint)0, new UIntPtr((uint)MyMouseHookStruct.dwExtraInfo));
+                        mouse_event(4, 0, 0, 0, new UIntPtr((uint)MyMouseHookStruct.dwExtraInfo));
                         return 1;
                     }
                 }
@@ -665,7 +664,7 @@ namespace SelleVel
                         if (retval.ToString().StartsWith(RiskAMPTools.DEFAULT_CHART_NAME))
                         {
                             // Simulate mouse up to clear mouse down
-                            mouse_event((uint)4, (uint)0, (uint)0, (uint)0, new UIntPtr((uint)dwCachedInfo));
+                            mouse_event(4, 0, 0, 0, new UIntPtr((uint)dwCachedInfo));
                         }
                     }
                 }
@@ -978,7 +977,7 @@ namespace SelleVel
                             if (retval.GetType().Equals(typeof(double)))
                                 std = (double)retval;
 
-                            m_quickView.Message = string.Format("This chart shows data from the last simulation.  Click the link above to run another simulation and update the chart.\n\n");
+                            m_quickView.Message = "This chart shows data from the last simulation.  Click the link above to run another simulation and update the chart.\n\n";
                             m_quickView.ShowTableData(m_quickView.Address, mean, std, min, max, data.Length, fmt);
                         }
                         catch
@@ -1016,13 +1015,13 @@ namespace SelleVel
         /// example, on sheet "My Data", "'My Data'!A1" becomes "A1". Other sheet prefixes are left
         /// intact.
         /// </summary>
-        private void TranslateLocalName(ref string tmpAddr, Excel.Worksheet sheet)
+        private void TranslateLocalName(ref string address, Excel.Worksheet sheet)
         {
             int iNameLength = sheet.Name.Length;
-            if (tmpAddr.StartsWith(sheet.Name + "!"))
-                tmpAddr = tmpAddr.Substring(iNameLength + 1);
-            else if (tmpAddr.StartsWith("'" + sheet.Name + "'!"))
-                tmpAddr = tmpAddr.Substring(iNameLength + 3);
+            if (address.StartsWith(sheet.Name + "!"))
+                address = address.Substring(iNameLength + 1);
+            else if (address.StartsWith("'" + sheet.Name + "'!"))
+                address = address.Substring(iNameLength + 3);
         }
 
         /// <summary>
@@ -1066,34 +1065,33 @@ namespace SelleVel
             {
                 // Find the RiskAMP Chart image
 
-                Excel.Shape ramphChart = null;
+                Excel.Shape rampChart = null;
                 // Check the picture name to get the reference
-                string strName = pictureName.ToString();
                 // The Shape is looked up by name because Selection gives a Picture, and the alt
                 // text, ID and z-order are read from the Shape.
                 foreach (Excel.Shape s in ((Excel.Worksheet)Application.ActiveSheet).Shapes)
                 {
-                    if (s.Name.Equals(strName))
+                    if (s.Name.Equals(pictureName))
                     {
-                        ramphChart = s;
+                        rampChart = s;
                         break;
                     }
                 }
 
                 // It's a chart so process the alternative text data
-                if (ramphChart != null && ramphChart.AlternativeText != null && ramphChart.Name != null && ramphChart.Name.StartsWith(RiskAMPTools.DEFAULT_CHART_NAME))
+                if (rampChart != null && rampChart.AlternativeText != null && rampChart.Name != null && rampChart.Name.StartsWith(RiskAMPTools.DEFAULT_CHART_NAME))
                 {
                     float[] OldRect = new float[4];
 
                     Excel.Worksheet sheet = (Excel.Worksheet)Application.ActiveSheet;
-                    string name = ramphChart.Name;
-                    string alt = ramphChart.AlternativeText;
-                    OldRect[0] = ramphChart.Left;
-                    OldRect[1] = ramphChart.Top;
-                    OldRect[2] = ramphChart.Width;
-                    OldRect[3] = ramphChart.Height;
-                    int iZ = ramphChart.ZOrderPosition;
-                    string[] options = ramphChart.AlternativeText.Split('\n');
+                    string name = rampChart.Name;
+                    string alt = rampChart.AlternativeText;
+                    OldRect[0] = rampChart.Left;
+                    OldRect[1] = rampChart.Top;
+                    OldRect[2] = rampChart.Width;
+                    OldRect[3] = rampChart.Height;
+                    int iZ = rampChart.ZOrderPosition;
+                    string[] options = rampChart.AlternativeText.Split('\n');
 
                     //options[0] - QuickView or Correlation
                     //options[1] - range for QuickView or range 1 for Correlation
@@ -1116,14 +1114,14 @@ namespace SelleVel
                             {
                                 // An unresolvable reference opens the update-reference dialog for
                                 // this shape and abandons the edit.
-                                UpdateReference(ramphChart.ID, options[1]);
+                                UpdateReference(rampChart.ID, options[1]);
                                 return;
                             }
 
                             if (fUsingDialog == false)
                             {
                                 TranslateLocalName(ref options[1], sheet);
-                                DrawQuickView(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], rng1, options[2]);
+                                DrawQuickView(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], rng1, options[2]);
                                 // The editor window is sized in pixels from the chart's points,
                                 // plus 4 pixels of border. For example, 150pt wide at 0.75 points
                                 // per pixel gives 200 + 4 = 204 px.
@@ -1132,7 +1130,7 @@ namespace SelleVel
                                 // Points are converted to pixels and then to screen pixels, and
                                 // the window is moved 3 px up and left so its border lines up with
                                 // the picture.
-                                if (m_chartManager.RunProperties(Application, (int)wndActive.PointsToScreenPixelsY((int)(OldRect[1] / dPointsPerPixel)) - 3, (int)wndActive.PointsToScreenPixelsX((int)(OldRect[0] / dPointsPerPixel)) - 3) == true)
+                                if (m_chartManager.RunProperties(Application, wndActive.PointsToScreenPixelsY((int)(OldRect[1] / dPointsPerPixel)) - 3, wndActive.PointsToScreenPixelsX((int)(OldRect[0] / dPointsPerPixel)) - 3) == true)
                                 {
                                     m_chartManager.Chart.CopyImageToClipboard();
                                     string strNewAlt = m_chartManager.Chart.ChartProperties;
@@ -1147,27 +1145,27 @@ namespace SelleVel
                                     // Delete comes before the paste, so PasteShape, which finds
                                     // the new shape as the one ID not seen before, cannot match
                                     // the old picture.
-                                    ramphChart.Delete();
+                                    rampChart.Delete();
 
-                                    ramphChart = PasteShape((Excel.Worksheet)Application.ActiveSheet);
-                                    if (ramphChart != null)
+                                    rampChart = PasteShape((Excel.Worksheet)Application.ActiveSheet);
+                                    if (rampChart != null)
                                     {
-                                        ramphChart.Name = name;
-                                        ramphChart.AlternativeText = alt; // Put the updated information back 
-                                        ramphChart.Left = (float)OldRect[0];
-                                        ramphChart.Top = (float)OldRect[1];
-                                        ramphChart.Width = (float)OldRect[2];
-                                        ramphChart.Height = (float)OldRect[3];
+                                        rampChart.Name = name;
+                                        rampChart.AlternativeText = alt; // Put the updated information back 
+                                        rampChart.Left = OldRect[0];
+                                        rampChart.Top = OldRect[1];
+                                        rampChart.Width = OldRect[2];
+                                        rampChart.Height = OldRect[3];
                                         // Pasting puts the shape on top. It is then stepped back
                                         // one position at a time until it returns to its old
                                         // z-order index.
-                                        while (ramphChart.ZOrderPosition > iZ)
+                                        while (rampChart.ZOrderPosition > iZ)
                                         {
-                                            ramphChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
+                                            rampChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
                                         }
-                                        while (ramphChart.ZOrderPosition < iZ)
+                                        while (rampChart.ZOrderPosition < iZ)
                                         {
-                                            ramphChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
+                                            rampChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
                                         }
                                     }
                                 }
@@ -1193,7 +1191,7 @@ namespace SelleVel
                             }
                             catch
                             {
-                                UpdateReference(ramphChart.ID, options[1]);
+                                UpdateReference(rampChart.ID, options[1]);
                                 return;
                             }
 
@@ -1203,7 +1201,7 @@ namespace SelleVel
                             }
                             catch
                             {
-                                UpdateReference(ramphChart.ID, options[2]);
+                                UpdateReference(rampChart.ID, options[2]);
                                 return;
                             }
 
@@ -1211,10 +1209,10 @@ namespace SelleVel
                             {
                                 TranslateLocalName(ref options[1], sheet);
                                 TranslateLocalName(ref options[2], sheet);
-                                DrawCorrelation(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], options[2], rng1, rng2, options[3]);
+                                DrawCorrelation(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], options[2], rng1, rng2, options[3]);
                                 m_chartManager.Width = (int)(OldRect[2] / dPointsPerPixel) + 4;
                                 m_chartManager.Height = (int)(OldRect[3] / dPointsPerPixel) + 4;
-                                if (m_chartManager.RunProperties(Application, (int)wndActive.PointsToScreenPixelsY((int)(OldRect[1] / dPointsPerPixel)) - 3, (int)wndActive.PointsToScreenPixelsX((int)(OldRect[0] / dPointsPerPixel)) - 3) == true)
+                                if (m_chartManager.RunProperties(Application, wndActive.PointsToScreenPixelsY((int)(OldRect[1] / dPointsPerPixel)) - 3, wndActive.PointsToScreenPixelsX((int)(OldRect[0] / dPointsPerPixel)) - 3) == true)
                                 {
                                     m_chartManager.Chart.CopyImageToClipboard();
                                     string strNewAlt = m_chartManager.Chart.ChartProperties;
@@ -1224,24 +1222,24 @@ namespace SelleVel
                                     // pause screen updating
                                     ExcelUtility.ApplicationInvoke<object>(Application, "ScreenUpdating", true, false);
 
-                                    ramphChart.Delete();
+                                    rampChart.Delete();
 
-                                    ramphChart = PasteShape((Excel.Worksheet)Application.ActiveSheet);
-                                    if (ramphChart != null)
+                                    rampChart = PasteShape((Excel.Worksheet)Application.ActiveSheet);
+                                    if (rampChart != null)
                                     {
-                                        ramphChart.Name = name;
-                                        ramphChart.AlternativeText = alt; // Put the updated information back 
-                                        ramphChart.Left = (float)OldRect[0];
-                                        ramphChart.Top = (float)OldRect[1];
-                                        ramphChart.Width = (float)OldRect[2];
-                                        ramphChart.Height = (float)OldRect[3];
-                                        while (ramphChart.ZOrderPosition > iZ)
+                                        rampChart.Name = name;
+                                        rampChart.AlternativeText = alt; // Put the updated information back 
+                                        rampChart.Left = OldRect[0];
+                                        rampChart.Top = OldRect[1];
+                                        rampChart.Width = OldRect[2];
+                                        rampChart.Height = OldRect[3];
+                                        while (rampChart.ZOrderPosition > iZ)
                                         {
-                                            ramphChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
+                                            rampChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
                                         }
-                                        while (ramphChart.ZOrderPosition < iZ)
+                                        while (rampChart.ZOrderPosition < iZ)
                                         {
-                                            ramphChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
+                                            rampChart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
                                         }
                                     }
                                 }
@@ -1355,7 +1353,7 @@ namespace SelleVel
                                 {
                                 }
                                 TranslateLocalName(ref options[1], oldSheet);
-                                DrawQuickView(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], rng1, options[2]);
+                                DrawQuickView(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], rng1, options[2]);
 
                                 m_chartManager.Chart.CopyImageToClipboard();
 
@@ -1371,8 +1369,8 @@ namespace SelleVel
                                 {
                                     chart.Name = name;
                                     chart.AlternativeText = alt;
-                                    chart.Left = (float)OldRect[0];
-                                    chart.Top = (float)OldRect[1];
+                                    chart.Left = OldRect[0];
+                                    chart.Top = OldRect[1];
                                     // Width and height are snapped down to whole pixels, e.g.
                                     // 100pt becomes 133px, which is 99.75pt. The next tick then
                                     // records the snapped size as the baseline.
@@ -1402,7 +1400,7 @@ namespace SelleVel
 
                                 TranslateLocalName(ref options[1], oldSheet);
                                 TranslateLocalName(ref options[2], oldSheet);
-                                DrawCorrelation(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], options[2], rng1, rng2, options[3]);
+                                DrawCorrelation(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], options[2], rng1, rng2, options[3]);
 
                                 m_chartManager.Chart.CopyImageToClipboard();
 
@@ -1418,10 +1416,10 @@ namespace SelleVel
                                 {
                                     chart.Name = name;
                                     chart.AlternativeText = alt;
-                                    chart.Left = (float)OldRect[0];
-                                    chart.Top = (float)OldRect[1];
-                                    chart.Width = (float)OldRect[2];
-                                    chart.Height = (float)OldRect[3];
+                                    chart.Left = OldRect[0];
+                                    chart.Top = OldRect[1];
+                                    chart.Width = OldRect[2];
+                                    chart.Height = OldRect[3];
                                     while (chart.ZOrderPosition > iZ)
                                     {
                                         chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
@@ -1509,7 +1507,7 @@ namespace SelleVel
                                 options[1] = options[1].Trim();
                                 Excel.Range rng1 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[1]);
                                 TranslateLocalName(ref options[1], oldSheet);
-                                DrawQuickView(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], rng1, options[2]);
+                                DrawQuickView(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], rng1, options[2]);
 
                                 m_chartManager.Chart.CopyImageToClipboard();
 
@@ -1525,10 +1523,10 @@ namespace SelleVel
                                 {
                                     picture.Name = name;
                                     picture.AlternativeText = alt;
-                                    picture.Left = (float)OldRect[0];
-                                    picture.Top = (float)OldRect[1];
-                                    picture.Width = (float)OldRect[2];
-                                    picture.Height = (float)OldRect[3];
+                                    picture.Left = OldRect[0];
+                                    picture.Top = OldRect[1];
+                                    picture.Width = OldRect[2];
+                                    picture.Height = OldRect[3];
                                     while (picture.ZOrderPosition > iZ) // Chart list maintained in natural order
                                     {
                                         picture.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
@@ -1553,7 +1551,7 @@ namespace SelleVel
                                 Excel.Range rng2 = ExcelUtility.ApplicationInvoke<Excel.Range>(Application, "Range", options[2]);
                                 TranslateLocalName(ref options[1], oldSheet);
                                 TranslateLocalName(ref options[2], oldSheet);
-                                DrawCorrelation(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], options[2], rng1, rng2, options[3]);
+                                DrawCorrelation(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], options[2], rng1, rng2, options[3]);
 
                                 m_chartManager.Chart.CopyImageToClipboard();
 
@@ -1570,10 +1568,10 @@ namespace SelleVel
                                 {
                                     chart.Name = name;
                                     chart.AlternativeText = alt;
-                                    chart.Left = (float)OldRect[0];
-                                    chart.Top = (float)OldRect[1];
-                                    chart.Width = (float)OldRect[2];
-                                    chart.Height = (float)OldRect[3];
+                                    chart.Left = OldRect[0];
+                                    chart.Top = OldRect[1];
+                                    chart.Width = OldRect[2];
+                                    chart.Height = OldRect[3];
                                     while (chart.ZOrderPosition > iZ)
                                     {
                                         chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
@@ -1680,11 +1678,11 @@ namespace SelleVel
             // Refresh all active charts across all worksheets
 
             // Save our current state
-            object oriRange = ExcelUtility.ApplicationInvoke<object>(Application, "Selection");
-            object origSSelected = ExcelUtility.ApplicationInvoke<object>(Application, "ScreenUpdating");
+            object origSelection = ExcelUtility.ApplicationInvoke<object>(Application, "Selection");
+            object origScreenUpdating = ExcelUtility.ApplicationInvoke<object>(Application, "ScreenUpdating");
             // The unboxing cast assumes ScreenUpdating comes back as bool. When nothing is
             // returned, screen updating is assumed to be on.
-            if (origSSelected != null) fScreenUpdating = (bool)origSSelected;
+            if (origScreenUpdating != null) fScreenUpdating = (bool)origScreenUpdating;
             bool origEvents = Application.EnableEvents;
             Application.EnableEvents = false;
             if (fScreenUpdating) ExcelUtility.ApplicationInvoke<object>(Application, "ScreenUpdating", true, false);
@@ -1745,7 +1743,7 @@ namespace SelleVel
                                         }
                                         catch { }
                                         TranslateLocalName(ref options[1], workSheet);
-                                        DrawQuickView(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], rng1, options[2]);
+                                        DrawQuickView(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], rng1, options[2]);
 
                                         m_chartManager.Chart.CopyImageToClipboard();
                                         chart.Delete();
@@ -1755,10 +1753,10 @@ namespace SelleVel
                                         {
                                             chart.Name = name;
                                             chart.AlternativeText = alt;
-                                            chart.Left = (float)OldRect[0];
-                                            chart.Top = (float)OldRect[1];
-                                            chart.Width = (float)OldRect[2];
-                                            chart.Height = (float)OldRect[3];
+                                            chart.Left = OldRect[0];
+                                            chart.Top = OldRect[1];
+                                            chart.Width = OldRect[2];
+                                            chart.Height = OldRect[3];
                                             while (chart.ZOrderPosition > iZ) // Chart list maintained in natural order
                                             {
                                                 chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
@@ -1783,7 +1781,7 @@ namespace SelleVel
 
                                         TranslateLocalName(ref options[1], workSheet);
                                         TranslateLocalName(ref options[2], workSheet);
-                                        DrawCorrelation(m_chartManager.Chart, (float)OldRect[2], (float)OldRect[3], options[1], options[2], rng1, rng2, options[3]);
+                                        DrawCorrelation(m_chartManager.Chart, OldRect[2], OldRect[3], options[1], options[2], rng1, rng2, options[3]);
 
                                         m_chartManager.Chart.CopyImageToClipboard();
 
@@ -1793,7 +1791,7 @@ namespace SelleVel
                                         // this.
                                         sheetAC = false;
                                         if (origSheetRange == (object)chart) { sheetAC = true; origSheetRange = null; }
-                                        if (oriRange == (object)chart) { origAC = true; oriRange = null; }
+                                        if (origSelection == (object)chart) { origAC = true; origSelection = null; }
 
                                         chart.Delete();
 
@@ -1802,10 +1800,10 @@ namespace SelleVel
                                         {
                                             chart.Name = name;
                                             chart.AlternativeText = alt;
-                                            chart.Left = (float)OldRect[0];
-                                            chart.Top = (float)OldRect[1];
-                                            chart.Width = (float)OldRect[2];
-                                            chart.Height = (float)OldRect[3];
+                                            chart.Left = OldRect[0];
+                                            chart.Top = OldRect[1];
+                                            chart.Width = OldRect[2];
+                                            chart.Height = OldRect[3];
                                             while (chart.ZOrderPosition > iZ)
                                             {
                                                 chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoSendBackward);
@@ -1815,7 +1813,7 @@ namespace SelleVel
                                                 chart.ZOrder(Microsoft.Office.Core.MsoZOrderCmd.msoBringForward);
                                             }
                                             if (sheetAC) { origSheetRange = chart; sheetAC = false; }
-                                            if (origAC) { oriRange = chart; origAC = false; }
+                                            if (origAC) { origSelection = chart; origAC = false; }
                                         }
                                     }
                                 }
@@ -1827,8 +1825,7 @@ namespace SelleVel
                         {
                             // The saved selection is cast to Range. When it was a picture, the cast
                             // throws and is ignored.
-                            Excel.Range rng = (Excel.Range)origSheetRange;
-                            ExcelUtility.RangeInvoke<object>(rng, "Select");
+                            ExcelUtility.RangeInvoke<object>((Excel.Range)origSheetRange, "Select");
                         }
                         catch { }
                     }
@@ -1836,8 +1833,7 @@ namespace SelleVel
 
                 try
                 {
-                    Excel.Range rng = (Excel.Range)oriRange;
-                    ExcelUtility.RangeInvoke<object>(rng, "Select");
+                    ExcelUtility.RangeInvoke<object>((Excel.Range)origSelection, "Select");
                 }
                 catch { }
                 ExcelUtility._SheetInvoke<object>(origSheet, "Activate");
@@ -1894,7 +1890,7 @@ namespace SelleVel
             string chartName = null;
             string chartAltText = null;
 
-            chartName = string.Format(DEFAULT_CHART_NAME);
+            chartName = DEFAULT_CHART_NAME;
             // Lines are joined with CRLF while readers split on LF alone, so fields keep a
             // trailing CR. Range fields are trimmed, but the options field is passed on untrimmed.
             if (cellRef2 == null)
@@ -2066,9 +2062,9 @@ namespace SelleVel
             double[] dataSeries1 = null;
             double[] dataSeries2 = null;
 
-            if (m_correlationView1 == null || !m_correlationView1.Equals(m_correlationView.Address1) || m_correlationSheet1 == null || !m_correlationSheet1.Equals(m_correlationView.SheetName1))
+            if (m_correlationAddr1 == null || !m_correlationAddr1.Equals(m_correlationView.Address1) || m_correlationSheet1 == null || !m_correlationSheet1.Equals(m_correlationView.SheetName1))
             {
-                m_correlationView1 = m_correlationView.Address1;
+                m_correlationAddr1 = m_correlationView.Address1;
                 m_correlationSheet1 = m_correlationView.SheetName1;
                 m_rngCorrelationView1 = null;
                 try
@@ -2078,9 +2074,9 @@ namespace SelleVel
                 catch (System.Exception) { }
             }
 
-            if (m_correlationView2 == null || !m_correlationView2.Equals(m_correlationView.Address2) || m_correlationSheet2 == null || !m_correlationSheet2.Equals(m_correlationView.SheetName2))
+            if (m_correlationAddr2 == null || !m_correlationAddr2.Equals(m_correlationView.Address2) || m_correlationSheet2 == null || !m_correlationSheet2.Equals(m_correlationView.SheetName2))
             {
-                m_correlationView2 = m_correlationView.Address2;
+                m_correlationAddr2 = m_correlationView.Address2;
                 m_correlationSheet2 = m_correlationView.SheetName2;
                 m_rngCorrelationView2 = null;
                 try
@@ -2124,7 +2120,7 @@ namespace SelleVel
 
                             fShowCorrelationChart = true;
 
-                            m_correlationView.Message = string.Format("This chart shows data from the last simulation.  Click the link above to run another simulation and update the chart.\n\n");
+                            m_correlationView.Message = "This chart shows data from the last simulation.  Click the link above to run another simulation and update the chart.\n\n";
                         }
                     }
                     catch
@@ -2226,8 +2222,7 @@ namespace SelleVel
                     else
                     {
                         // The address is taken relative, without $, in A1 style.
-                        string addr = ExcelUtility.RangeInvoke<string>(rng, "Address", new object[] { false, false, Excel.XlReferenceStyle.xlA1 });
-                        m_quickView.Address = addr;
+                        m_quickView.Address = ExcelUtility.RangeInvoke<string>(rng, "Address", new object[] { false, false, Excel.XlReferenceStyle.xlA1 });
                     }
                 }
                 catch (Exception ex) { MessageBox.Show(string.Format("{0}\r\n\r\n{1}", ex.Message, ex.StackTrace), "Exception [16]"); }
@@ -2441,8 +2436,7 @@ namespace SelleVel
                 // return, such as an error value, is treated as "no correction found".
                 if (retval.GetType().IsArray)
                 {
-                    object retV = ExcelUtility.RangeInvoke<object>(selectedRng, "Value2");
-                    Array original = (Array)retV;
+                    Array original = (Array)ExcelUtility.RangeInvoke<object>(selectedRng, "Value2");
                     Array fixedVer = (Array)retval;
                     // Calculate the total error in the solution before replacement
                     double totalError = 0;
@@ -2460,13 +2454,13 @@ namespace SelleVel
                     // The matrix is square, so this one dimension length drives both loops. The
                     // two arrays are indexed by offset from their own lower bounds because each
                     // may start at 0 or 1.
-                    int boundsdiff = original.GetUpperBound(0) - original.GetLowerBound(0) + 1;
+                    int matrixSize = original.GetUpperBound(0) - original.GetLowerBound(0) + 1;
 
                     {
                         double tmpAdj, tmpOld;
-                        for (int i = 0; i < boundsdiff; i++)
+                        for (int i = 0; i < matrixSize; i++)
                         {
-                            for (int j = 0; j < boundsdiff; j++)
+                            for (int j = 0; j < matrixSize; j++)
                             {
                                 tmpAdj = tmpOld = 0;
                                 try
@@ -2564,7 +2558,7 @@ namespace SelleVel
         // Variables for the Chart Manager
 
         // Correlation variables
-        private string m_correlationView1 = null, m_correlationView2 = null;
+        private string m_correlationAddr1 = null, m_correlationAddr2 = null;
         private string m_correlationSheet1 = null, m_correlationSheet2 = null;
 
         // QuickView variables
