@@ -190,9 +190,9 @@ namespace SelleVel
             }
             else
             {
-                clrPen = Color.FromArgb((int)p.LineAlpha, (int)p.LineColor.R, (int)p.LineColor.G, (int)p.LineColor.B);
-                clrFill = Color.FromArgb((int)p.FillAlpha, (int)p.FillColor.R, (int)p.FillColor.G, (int)p.FillColor.B);
-                clrText = Color.FromArgb((int)p.TextAlpha, (int)p.TextColor.R, (int)p.TextColor.G, (int)p.TextColor.B);
+                clrPen = Color.FromArgb(p.LineAlpha, (int)p.LineColor.R, (int)p.LineColor.G, (int)p.LineColor.B);
+                clrFill = Color.FromArgb(p.FillAlpha, (int)p.FillColor.R, (int)p.FillColor.G, (int)p.FillColor.B);
+                clrText = Color.FromArgb(p.TextAlpha, (int)p.TextColor.R, (int)p.TextColor.G, (int)p.TextColor.B);
                 m_font = p.TextFont;
             }
             m_pen = new Pen(clrPen, 2);
@@ -219,8 +219,8 @@ namespace SelleVel
                 return;
             }
             Font f;
-            double wScale = (double)( oldWidth - (double)Width ) / (double)oldWidth;
-            double hScale = (double)( oldHeight - (double)Height ) / (double)oldHeight;
+            double wScale = (oldWidth - Width) / oldWidth;
+            double hScale = (oldHeight - Height) / oldHeight;
 
             float fFontSize = m_font.Size;
             if( System.Math.Abs( wScale ) > System.Math.Abs( hScale ) )
@@ -270,9 +270,9 @@ namespace SelleVel
             m_textBrush.Dispose();
             if (result == DialogResult.OK)
             {
-                clrPen = Color.FromArgb((int)p.LineAlpha, (int)p.LineColor.R, (int)p.LineColor.G, (int)p.LineColor.B);
-                clrFill = Color.FromArgb((int)p.FillAlpha, (int)p.FillColor.R, (int)p.FillColor.G, (int)p.FillColor.B);
-                clrText = Color.FromArgb((int)p.TextAlpha, (int)p.TextColor.R, (int)p.TextColor.G, (int)p.TextColor.B);
+                clrPen = Color.FromArgb(p.LineAlpha, (int)p.LineColor.R, (int)p.LineColor.G, (int)p.LineColor.B);
+                clrFill = Color.FromArgb(p.FillAlpha, (int)p.FillColor.R, (int)p.FillColor.G, (int)p.FillColor.B);
+                clrText = Color.FromArgb(p.TextAlpha, (int)p.TextColor.R, (int)p.TextColor.G, (int)p.TextColor.B);
                 m_font = p.TextFont;
                 m_pen = new Pen(clrPen, 2);
                 m_shapeBrush = new SolidBrush(clrFill);
@@ -351,21 +351,20 @@ namespace SelleVel
 
             // For image transfer to clipboard
 
-            IntPtr hdc_window, hdc_bmp;                // Handles to device content
+            IntPtr hdc_buffer, hdc_bmp;                // Handles to device content
 
             // Save image to standard clipboard
 
-            int width = Size.Width;
-            image = new Bitmap(width, Size.Height, m_graphics.Graphics);
+            image = new Bitmap(Size.Width, Size.Height, m_graphics.Graphics);
 
             graphics = Graphics.FromImage(image);
 
-            hdc_window = m_graphics.Graphics.GetHdc();            // Get device handle
+            hdc_buffer = m_graphics.Graphics.GetHdc();            // Get device handle
             hdc_bmp = graphics.GetHdc();             // Get device handle
 
             // 0x00CC0020 is SRCCOPY. The back buffer is copied, not the screen, so overlapping
             // windows do not show up in the picture.
-            BitBlt(hdc_bmp, 0, 0, Size.Width, Size.Height, hdc_window, 0, 0, 0x00CC0020);
+            BitBlt(hdc_bmp, 0, 0, Size.Width, Size.Height, hdc_buffer, 0, 0, 0x00CC0020);
 
             // Both HDCs are released before the Graphics objects are used or disposed. GDI+ calls
             // on a Graphics fail while its HDC is held.
@@ -492,7 +491,7 @@ namespace SelleVel
 
         private void DrawCorrelationInternal(Graphics graphics, Rectangle rc)
         {
-            string fmt;
+            string caption;
             int i;
 
             double width = (double)(rc.Right - rc.Left);
@@ -512,7 +511,7 @@ namespace SelleVel
 
             double dCoeffCorr = 0;
 
-            double x1, y2;
+            double x, y;
 
             double minx = 0;
             double maxx = 0;
@@ -526,15 +525,15 @@ namespace SelleVel
 
             for (i = 0; i < size; i++)
             {
-                x1 = m_dDataSet1[i];
-                y2 = m_dDataSet2[i];
+                x = m_dDataSet1[i];
+                y = m_dDataSet2[i];
 
                 minx++;
-                sxy += x1 * y2;
-                sx += x1;
-                sy += y2;
-                sxx += x1 * x1;
-                syy += y2 * y2;
+                sxy += x * y;
+                sx += x;
+                sy += y;
+                sxx += x * x;
+                syy += y * y;
             }
             // minx holds the count n at this point. This is the Pearson coefficient (n * Sxy - Sx
             // * Sy) / sqrt((n * Sxx - Sx^2) * (n * Syy - Sy^2)). A zero numerator is left as 0,
@@ -578,7 +577,7 @@ namespace SelleVel
             }
             brush.Dispose();
 
-            fmt = string.Format("n = {0}, Coefficient of correlation: {1:#0.000}", m_dDataSet1.Length, dCoeffCorr);
+            caption = string.Format("n = {0}, Coefficient of correlation: {1:#0.000}", m_dDataSet1.Length, dCoeffCorr);
             // m_stringFmt is shared by all drawing methods, so each one sets both alignments
             // before use.
             m_stringFmt.LineAlignment = StringAlignment.Near;
@@ -586,11 +585,11 @@ namespace SelleVel
 
             // The long caption is swapped for the short "rho" form when it would take more than
             // two thirds of the control's width.
-            if( graphics.MeasureString(fmt, m_font, new PointF((float)(rc.Right-(width-xspace)/2), (float)(rc.Bottom - (height - yspace) / 2 + 2)), m_stringFmt).Width > Width*2.0/3.0 )
+            if( graphics.MeasureString(caption, m_font, new PointF((float)(rc.Right-(width-xspace)/2), (float)(rc.Bottom - (height - yspace) / 2 + 2)), m_stringFmt).Width > Width*2.0/3.0 )
             {
-                fmt = string.Format("n = {0}, rho = {1:#0.000}", m_dDataSet1.Length, dCoeffCorr);
+                caption = string.Format("n = {0}, rho = {1:#0.000}", m_dDataSet1.Length, dCoeffCorr);
             }
-            graphics.DrawString(fmt, m_font, m_textBrush, 
+            graphics.DrawString(caption, m_font, m_textBrush, 
                 new PointF((float)(rc.Right-(width-xspace)/2), (float)(rc.Bottom - (height - yspace) / 2 + 2)), m_stringFmt);
 
             // Draw data labels on X and Y axes
@@ -628,7 +627,7 @@ namespace SelleVel
             graphics.DrawRectangle(m_blackPen, rr);
             graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
-            double x, dwidth;
+            double x, dPeakX;
             double lx = 0;
             double ux = 1;
 
@@ -636,9 +635,9 @@ namespace SelleVel
             double height = (double)(rc.Bottom - rc.Top);
             double yintercept = height / 8.0;
             double yspace = height * 0.80;
-            double yp = (double)(rc.Bottom - (height - yspace) / 2.0);
+            double yp = rc.Bottom - (height - yspace) / 2.0;
             double rl = (double)rc.Left;
-            double xintercept = (double)width / 2.0;
+            double xintercept = width / 2.0;
             double dxspace = width * 0.85;
 
             PointF[] pts = new PointF[101];
@@ -651,7 +650,7 @@ namespace SelleVel
 
             for (i = 0; i <= iStep; i++)
             {
-                pts[i].X = (float)(rc.Left + (width - dxspace) / 2 + dxspace * i / (double)iStep);
+                pts[i].X = (float)(rc.Left + (width - dxspace) / 2 + dxspace * i / iStep);
                 // dbeta returns 0 at the ends, so both ends are sampled just inside them. Shapes
                 // below 1 rise steeply there, and a value of 0 would pull the curve down to the
                 // axis.
@@ -670,10 +669,9 @@ namespace SelleVel
                 if (i == 0 || dYMax < pts[i].Y)
                 {
                     dYMax = pts[i].Y;
-                    dwidth = pts[i].X;
+                    dPeakX = pts[i].X;
                 }
-                // inc
-                x += ((ux - lx) / (double)iStep);
+                x += ((ux - lx) / iStep);
             }
 
             // Sampled densities are scaled so the highest point fills yspace.
@@ -685,24 +683,23 @@ namespace SelleVel
             }
 
             m_mean = m_A / (m_A + m_B);
-            double dmean = rc.Left + (width - dxspace) / 2 + (m_mean - lx) * dxspace;
+            double xMarker = rc.Left + (width - dxspace) / 2 + (m_mean - lx) * dxspace;
             // m_grayPen is shared, so its dash style is set back to solid after each dashed line.
             m_grayPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
             graphics.DrawLine(m_grayPen,
-                new PointF((float)dmean, (float)0.0), new PointF((float)dmean, (float)yp + 3));
+                new PointF((float)xMarker, (float)0.0), new PointF((float)xMarker, (float)yp + 3));
             // Char 956 is the Greek mu, used as the mean label.
-            string str = "" + (Char)956;
-            graphics.DrawString(str, m_font, m_textBrush, new PointF((float)dmean + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
+            graphics.DrawString("" + (Char)956, m_font, m_textBrush, new PointF((float)xMarker + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
             m_grayPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
 
-            dmean = rc.Left + (width - dxspace) / 2;
-            graphics.DrawLine(m_grayPen, new PointF((float)dmean, (float)0.0), new PointF((float)dmean, (float)yp));
+            xMarker = rc.Left + (width - dxspace) / 2;
+            graphics.DrawLine(m_grayPen, new PointF((float)xMarker, (float)0.0), new PointF((float)xMarker, (float)yp));
             graphics.DrawString("min", m_font, m_textBrush,
-                new PointF((float)dmean + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
-            dmean = rc.Right - (width - dxspace) / 2;
-            graphics.DrawLine(m_grayPen, new PointF((float)dmean, (float)0.0), new PointF((float)dmean, (float)yp));
+                new PointF((float)xMarker + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
+            xMarker = rc.Right - (width - dxspace) / 2;
+            graphics.DrawLine(m_grayPen, new PointF((float)xMarker, (float)0.0), new PointF((float)xMarker, (float)yp));
             graphics.DrawString("max", m_font, m_textBrush,
-                new PointF((float)dmean + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
+                new PointF((float)xMarker + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
             PointF[] pts1 = null;
             // After scaling, a smaller Y at an end means the curve is higher there than next to
             // it. The fill then needs an extra point on the axis below that end so the polygon
@@ -747,11 +744,10 @@ namespace SelleVel
             graphics.DrawLines(m_pen, pts);
             graphics.DrawLine(m_blackPen, (float)rc.Left, (float)yp, (float)rc.Right, (float)yp);
 
-            // max, min & mean 
             DrawChartScale(graphics, dxspace, 1.0, yp, 0, (width - dxspace) / 2, rc);
         }
 
-        private void DrawChartScale(Graphics graphics, double xspace, double dRealRange, double yintercept, double dxValue, double dx,
+        private void DrawChartScale(Graphics graphics, double xspace, double dRealRange, double yAxis, double dxValue, double dx,
             Rectangle rc)
         {
             double yspace = (rc.Right - rc.Left - xspace) / 2;
@@ -759,12 +755,12 @@ namespace SelleVel
             double[] rgBase1 = { 1.0, 0.5, 0.25 };
             int i = 0;
             double dScale = 1.0;
-            int iPrefixPos = 0;
+            int iDecimals = 0;
             double dScaleFactor = dRealRange / xspace;
 
             // dstart is the pixel x where the value 0 would fall. dx is the pixel for dxValue, and
             // dxValue * pixels-per-unit is subtracted from it.
-            double dstart = dx - ((double)dxValue * xspace / dRealRange);
+            double dstart = dx - (dxValue * xspace / dRealRange);
             string szFmt;
             double dValue = 0.0;
             // Ranges under 4 step down through 1, 0.5, 0.25, then the same divided by 10, until
@@ -779,11 +775,11 @@ namespace SelleVel
                     {
                         i = 0;
                         dScale /= 10;
-                        iPrefixPos++;
+                        iDecimals++;
                     }
                 }
                 while ((dRealRange / (rgBase1[i] * dScale)) < 4);
-                iPrefixPos += i;
+                iDecimals += i;
                 dScale = rgBase1[i] * dScale;
             }
             else if (dRealRange > 10.0)
@@ -801,20 +797,20 @@ namespace SelleVel
                 dScale = rgBase[i] * dScale;
                 // A step of exactly 2.5 needs one decimal place to show its half values.
                 if (dScale == 2.5)
-                    iPrefixPos = 1;
+                    iDecimals = 1;
             }
 
             m_stringFmt.Alignment = StringAlignment.Center;
             m_stringFmt.LineAlignment = StringAlignment.Near;
 
-            if (iPrefixPos == 0)
+            if (iDecimals == 0)
             {
                 szFmt = "#,##0";
             }
             else
             {
                 szFmt = "#,##0.";
-                for (int i1 = 0; i1 < iPrefixPos; i1++)
+                for (int i1 = 0; i1 < iDecimals; i1++)
                     szFmt += "0";
             }
             // Ticks are laid from 0 to the right, then from -dScale to the left, so every label is
@@ -823,11 +819,10 @@ namespace SelleVel
             {
                 float fpos = (float)(dstart + dValue * xspace / dRealRange);
 
-                // yintercept here is the axis y, and each tick hangs 10 px below it with its label
-                // under the tick.
-                graphics.DrawLine(m_grayPen, fpos, (float)yintercept, fpos, (float)yintercept + 10);
+                // Each tick hangs 10 px below yAxis, with its label under the tick.
+                graphics.DrawLine(m_grayPen, fpos, (float)yAxis, fpos, (float)yAxis + 10);
                 graphics.DrawString(String.Format("{0:" + szFmt + "}", dValue), m_font, m_textBrush, new PointF(fpos,
-                                                (float)yintercept + 10), m_stringFmt);
+                                                (float)yAxis + 10), m_stringFmt);
                 dValue += dScale;
             }
             dValue = -dScale;
@@ -835,9 +830,9 @@ namespace SelleVel
             {
                 float fpos = (float)(dstart + dValue * xspace / dRealRange);
 
-                graphics.DrawLine(m_grayPen, fpos, (float)yintercept, fpos, (float)yintercept + 10);
+                graphics.DrawLine(m_grayPen, fpos, (float)yAxis, fpos, (float)yAxis + 10);
                 graphics.DrawString(String.Format("{0:" + szFmt + "}", dValue), m_font, m_textBrush, new PointF(fpos,
-                                                (float)yintercept + 10), m_stringFmt);
+                                                (float)yAxis + 10), m_stringFmt);
                 dValue -= dScale;
             }
         }
@@ -902,9 +897,9 @@ namespace SelleVel
             double height = (double)(rc.Bottom - rc.Top);
             double yintercept = height / 8.0;
             double yspace = height * 0.80;
-            double yp = (double)(rc.Bottom - (height - yspace) / 2);
+            double yp = rc.Bottom - (height - yspace) / 2;
             double rl = (double)rc.Left;
-            double xintercept = (double)width / 2;
+            double xintercept = width / 2;
             double dxspace = width * 0.85;
 
             if (width <= 0)
@@ -912,13 +907,13 @@ namespace SelleVel
             double dAlpha, dBeta;
             // The PERT mean is (min + max + lambda * mode) / (lambda + 2). For lambda 4 that is
             // (min + 4 * mode + max) / 6.
-            double mean = (((double)m_min) + ((double)m_max) + m_lambda * ((double)m_mostlikely)) / (m_lambda + 2.0);
+            double mean = (m_min + m_max + m_lambda * m_mostlikely) / (m_lambda + 2.0);
             // With mode and mean equal the curve is symmetric, and the general formula would
             // divide by zero. Alpha is taken as lambda / 2 + 1, which is 3 for lambda 4.
             if (m_mostlikely == mean)
                 dAlpha = m_lambda / 2.0 + 1.0;
             else
-                dAlpha = (mean - (double)m_min) * (2.0 * m_mostlikely - m_min - m_max)
+                dAlpha = (mean - m_min) * (2.0 * m_mostlikely - m_min - m_max)
                         / ((m_mostlikely - mean) * (m_max - m_min));
             dBeta = dAlpha * (m_max - mean) / (mean - m_min);
 
@@ -927,40 +922,40 @@ namespace SelleVel
             int i;
             double dmaxY = 0;
             int iStep = 100;
-            double dt;
+            double dShapeMean;
 
             double drange = m_max - m_min;
 
-            double dmean;
+            double xMarker;
 
-            dmean = rc.Left + (width - dxspace) / 2 + ((m_mostlikely - m_min) / drange) * dxspace;
+            xMarker = rc.Left + (width - dxspace) / 2 + ((m_mostlikely - m_min) / drange) * dxspace;
             graphics.DrawLine(m_blackPen,
-                new PointF((float)dmean, (float)0.0), new PointF((float)dmean, (float)yp + 3));
+                new PointF((float)xMarker, (float)0.0), new PointF((float)xMarker, (float)yp + 3));
             graphics.DrawString("mode", m_font, m_textBrush,
-                new PointF((float)dmean + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
+                new PointF((float)xMarker + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
 
             // alpha / (alpha + beta) is the beta mean on [0, 1], mapped back to min..max. In the
             // example, 1.8 / 6 * 10 = 3. The dashed line marks the mean only when it differs from
             // the mode.
-            dt = dAlpha / (dAlpha + dBeta) * drange + m_min;
-            if (dt != m_mostlikely)
+            dShapeMean = dAlpha / (dAlpha + dBeta) * drange + m_min;
+            if (dShapeMean != m_mostlikely)
             {
-                dmean = rc.Left + (width - dxspace) / 2 + ((dt - m_min) / drange) * dxspace;
+                xMarker = rc.Left + (width - dxspace) / 2 + ((dShapeMean - m_min) / drange) * dxspace;
                 m_grayPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                 graphics.DrawLine(m_grayPen,
-                    new PointF((float)dmean, (float)0.0), new PointF((float)dmean, (float)yp + 3));
+                    new PointF((float)xMarker, (float)0.0), new PointF((float)xMarker, (float)yp + 3));
                 m_grayPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
             }
-            dmean = rc.Left + (width - dxspace) / 2;
+            xMarker = rc.Left + (width - dxspace) / 2;
             graphics.DrawLine(m_grayPen,
-                new PointF((float)dmean, (float)0.0), new PointF((float)dmean, (float)yp));
+                new PointF((float)xMarker, (float)0.0), new PointF((float)xMarker, (float)yp));
             graphics.DrawString("min", m_font, m_textBrush,
-                new PointF((float)dmean + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
-            dmean = rc.Right - (width - dxspace) / 2;
+                new PointF((float)xMarker + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
+            xMarker = rc.Right - (width - dxspace) / 2;
             graphics.DrawLine(m_grayPen,
-                new PointF((float)dmean, (float)0.0), new PointF((float)dmean, (float)yp));
+                new PointF((float)xMarker, (float)0.0), new PointF((float)xMarker, (float)yp));
             graphics.DrawString("max", m_font, m_textBrush,
-                new PointF((float)dmean + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
+                new PointF((float)xMarker + 2, (float)(rc.Top + (height - yspace) / 2)), m_stringFmt);
 
             // The beta curve is sampled on [0, 1] in 100 steps and stretched across the min..max
             // span of the plot.
@@ -985,11 +980,11 @@ namespace SelleVel
             graphics.FillPolygon(m_shapeBrush, pts);
             graphics.DrawLine(m_blackPen, new PointF((float)rc.Left, (float)yp), new PointF((float)rc.Right, (float)yp));
 
-            dmean = rc.Left + (width - dxspace) / 2 + ((m_mostlikely - m_min) / drange) * dxspace;
+            xMarker = rc.Left + (width - dxspace) / 2 + ((m_mostlikely - m_min) / drange) * dxspace;
 
             // The scale is anchored at the mode's pixel, so tick values line up with the real
             // min..max range.
-            DrawChartScale(graphics, dxspace, drange, yp, m_mostlikely, dmean, rc);
+            DrawChartScale(graphics, dxspace, drange, yp, m_mostlikely, xMarker, rc);
         }
 
         private double lngamma(double xx)
@@ -1034,7 +1029,7 @@ namespace SelleVel
         private double dnorm(double x)
         {
             // This is the standard normal density. The constant is 1 / sqrt(2 * pi).
-            return (double)(0.398942280401433 * System.Math.Exp(-x * x / 2.0));
+            return (0.398942280401433 * System.Math.Exp(-x * x / 2.0));
         }
 
         private void DrawNormalInternal(Graphics graphics, Rectangle rc, bool fFill, bool fLabel)
@@ -1057,9 +1052,9 @@ namespace SelleVel
             double height = (double)(rc.Bottom - rc.Top);
             double yintercept = height / 8.0;
             double yspace = height * 0.80;
-            double yp = (double)(rc.Bottom - (height - yspace) / 2);
+            double yp = rc.Bottom - (height - yspace) / 2;
             double rl = (double)rc.Left;
-            double xintercept = (double)width / 2;
+            double xintercept = width / 2;
             double dxspace = width * 0.85;
             int i;
             PointF[] pts = new PointF[101];
@@ -1069,8 +1064,8 @@ namespace SelleVel
             double dmaxY = 0;
             double dLower = ux / 2;
             double dUpper = ux / 2;
-            bool fMax = false;
-            bool fMin = false;
+            bool fTruncMin = false;
+            bool fTruncMax = false;
             // Truncation moves the left end to -(mean - min) / sd. For example, mean 10, sd 2 and
             // min 6 give lx = -2 and ux = 6.5, so the span still ends at +4.5.
             if ((m_flags & FLAG_TRUNCATEMIN) > 0 && m_min <= m_mean)
@@ -1078,13 +1073,13 @@ namespace SelleVel
                 dLower = (mean - m_min) / sd;
                 lx = -dLower;
                 ux = 4.5 - lx;
-                fMax = true;
+                fTruncMin = true;
             }
             if ((m_flags & FLAG_TRUNCATEMAX) > 0  && m_max >= m_mean)
             {
                 dUpper = (m_max - mean) / sd;
                 ux = dUpper - lx;
-                fMin = true;
+                fTruncMax = true;
             }
             if (fLabel)
             {
@@ -1110,18 +1105,18 @@ namespace SelleVel
             // On the truncated path, the first point is placed on the axis and the last two slots
             // are kept for the cut edge and its drop to the axis, so the filled shape has vertical
             // sides.
-            if (fMax || fMin)
+            if (fTruncMin || fTruncMax)
             {
                 x = lx;
                 i = 0;
 
-                if (fMax)
+                if (fTruncMin)
                 {
                     pts[0].X = (float)(rc.Left + (width - dxspace) / 2 + (x - lx) / ux * dxspace);
                     ydata[0] = 0.0;
                     i++;
                 }
-                if (fMin)
+                if (fTruncMax)
                 {
                     // Two slots are taken off the sample count for the upper cut edge and are
                     // given back after it is placed.
@@ -1136,7 +1131,7 @@ namespace SelleVel
                         dmaxY = ydata[j];
                     x += ux / iStep;
                 }
-                if (fMin)
+                if (fTruncMax)
                 {
                     pts[j].X = (float)(rc.Left + (width - dxspace) / 2 + (dUpper - lx) / ux * dxspace);
                     ydata[j] = dnorm(x);
@@ -1191,12 +1186,12 @@ namespace SelleVel
             double yintercept = height / 8.0;
             double xspace = width * 0.85;
             double yspace = height * 0.80;
-            double yp = (double)(rc.Bottom - (height - yspace) / 2);
+            double yp = rc.Bottom - (height - yspace) / 2;
             double rl = (double)rc.Left;
-            double xintercept = (double)width / 2;
+            double xintercept = width / 2;
             double dxspace = width * 0.85;
-            double t;
-            double dl;
+            double dLow;
+            double dHigh;
             int j;
             double recWidth;
             PointF[] pts;
@@ -1210,10 +1205,10 @@ namespace SelleVel
             graphics.DrawString(string.Format("n {0}, min {1}, max {2}", m_dDataSet1.Length, m_min, m_max), m_font,
                 m_textBrush, new PointF(50, 50), m_stringFmt);
 
-            t = m_min - ((m_max - m_min) * 0.025);
-            dl = m_max + ((m_max - m_min) * 0.025);
+            dLow = m_min - ((m_max - m_min) * 0.025);
+            dHigh = m_max + ((m_max - m_min) * 0.025);
 
-            recWidth = dl - t;
+            recWidth = dHigh - dLow;
 
             int rectNum = 20;
             pts = new PointF[rectNum];
@@ -1222,7 +1217,7 @@ namespace SelleVel
             // taken.
             dt = recWidth / (rectNum + 1);
 
-            for (x = t, i = 0; i < rectNum; i++)
+            for (x = dLow, i = 0; i < rectNum; i++)
             {
                 pts[i].X = (float)(rc.Left + width * i / rectNum);
                 pts[i].Y = 0;
@@ -1254,7 +1249,7 @@ namespace SelleVel
 
             graphics.DrawLine(m_blackPen, new PointF((float)rc.Left, (float)yp), new PointF((float)rc.Right, (float)yp));
 
-            DrawChartScale(graphics, dxspace, recWidth, yp, t, (width - dxspace) / 2, rc);
+            DrawChartScale(graphics, dxspace, recWidth, yp, dLow, (width - dxspace) / 2, rc);
 
         }
 
@@ -1273,28 +1268,28 @@ namespace SelleVel
             double yintercept = height / 8.0;
             double xspace = width * 0.85;
             double yspace = height * 0.80;
-            double yp = (double)(rc.Bottom - (height - yspace) / 2);
+            double yp = rc.Bottom - (height - yspace) / 2;
             double rl = (double)rc.Left;
-            double xintercept = (double)width / 2;
+            double xintercept = width / 2;
             double dxspace = width * 0.85;
             double dmax = 0;
 
             Pen dPen;
 
-            double dt2;
-            bool flipped;
+            double bucketTop;
+            bool fDuplicate;
 
-            int[] arr;
+            int[] bucketCounts;
             string szFmt;
-            string str1;
+            string label;
 
             dPen = new Pen(clrPen, 1);
 
             m_stringFmt.Alignment = StringAlignment.Near;
             m_stringFmt.LineAlignment = StringAlignment.Near;
-            str1 = String.Format("{0} (n = {1})", m_strDataLabel1, m_dDataSet1.Length);
+            label = String.Format("{0} (n = {1})", m_strDataLabel1, m_dDataSet1.Length);
 
-            graphics.DrawString(str1, m_font, m_textBrush, new PointF(10, 10), m_stringFmt);
+            graphics.DrawString(label, m_font, m_textBrush, new PointF(10, 10), m_stringFmt);
 
             bool fReset = false;
 
@@ -1312,13 +1307,13 @@ namespace SelleVel
             dt = (m_max - m_min) / m_iHistogramBuckets;
 
             szFmt = "";
-            string szFormat = (m_flags & FLAG_NUMBERFORMAT_PERCENT) > 0 ? "%" : "";
+            string percentSuffix = (m_flags & FLAG_NUMBERFORMAT_PERCENT) > 0 ? "%" : "";
 
             // Whole-number labels are enough once a bucket is at least 1 wide. In percent format
             // they are enough once it is at least 0.01 wide, because 0.01 shows as 1%.
             if (dt >= 1 || ((m_flags & FLAG_NUMBERFORMAT_PERCENT) > 0 && dt >= .01))
             {
-                szFmt = "{0:#0" + szFormat + "}";
+                szFmt = "{0:#0" + percentSuffix + "}";
             }
             else
             {
@@ -1327,35 +1322,35 @@ namespace SelleVel
                 // Decimal places are added one at a time until no two bucket edges format to the
                 // same text. For example, with min 0 and dt 0.02, "0.0" shows 0.0 twice, so the
                 // loop moves on to "0.00".
-                flipped = true;
-                while (flipped)
+                fDuplicate = true;
+                while (fDuplicate)
                 {
-                    flipped = false;
+                    fDuplicate = false;
                     szFmt += "0";
 
-                    for (i = 0; !flipped && i < m_iHistogramBuckets - 1; i++)
+                    for (i = 0; !fDuplicate && i < m_iHistogramBuckets - 1; i++)
                     {
-                        str1 = String.Format(szFmt + szFormat + "}", m_min + dt * i);
-                        for (j = i + 1; !flipped && j < m_iHistogramBuckets; j++)
+                        label = String.Format(szFmt + percentSuffix + "}", m_min + dt * i);
+                        for (j = i + 1; !fDuplicate && j < m_iHistogramBuckets; j++)
                         {
-                            string str2 = String.Format(szFmt + szFormat + "}", m_min + dt * j);
-                            if (str1.Equals(str2))
+                            string otherLabel = String.Format(szFmt + percentSuffix + "}", m_min + dt * j);
+                            if (label.Equals(otherLabel))
                             {
-                                flipped = true;
+                                fDuplicate = true;
                             }
                         }
                     }
                 }
 
-                szFmt += szFormat + "}";
+                szFmt += percentSuffix + "}";
             }
 
             m_stringFmt.Alignment = StringAlignment.Center;
 
-            arr = new int[m_iHistogramBuckets];
+            bucketCounts = new int[m_iHistogramBuckets];
             for (i = 0; i < m_iHistogramBuckets; i++)
             {
-                arr[i] = 0;
+                bucketCounts[i] = 0;
             }
 
             if (fReset)
@@ -1368,7 +1363,7 @@ namespace SelleVel
                     if (t1 < 0)
                         t1 = 0;
 
-                    arr[t1]++;
+                    bucketCounts[t1]++;
                 }
             }
             else
@@ -1382,15 +1377,15 @@ namespace SelleVel
                     t1 = (int)((m_dDataSet1[i] - m_min) / dt);
                     if (t1 >= m_iHistogramBuckets)
                         t1--;
-                    arr[t1]++;
+                    bucketCounts[t1]++;
                 }
             }
 
 
             for (i = 0; i < m_iHistogramBuckets; i++)
             {
-                if (i == 0 || arr[i] > dmax)
-                    dmax = arr[i];
+                if (i == 0 || bucketCounts[i] > dmax)
+                    dmax = bucketCounts[i];
             }
 
             double yscale = yspace / dmax;
@@ -1398,33 +1393,33 @@ namespace SelleVel
             // From here on, dmax is reused as the running left x of the current bar, starting at
             // the left margin.
             dmax = (width - dxspace) / 2;
-            double dbuffer;
+            double barHeight;
             if ((m_flags & FLAG_QV_HISTOGRAM) != 0)
             {
                 for (i = 0; i < m_iHistogramBuckets; i++)
                 {
-                    dbuffer = arr[i] * yscale;
-                    graphics.FillRectangle(m_shapeBrush, (float)dmax, (float)(yp - dbuffer),
-                        (float)(dxspace / m_iHistogramBuckets), (float)dbuffer);
+                    barHeight = bucketCounts[i] * yscale;
+                    graphics.FillRectangle(m_shapeBrush, (float)dmax, (float)(yp - barHeight),
+                        (float)(dxspace / m_iHistogramBuckets), (float)barHeight);
 
                     if ((m_flags & FLAG_SHOWVALUES) > 0)
                     {
                         m_stringFmt.LineAlignment = StringAlignment.Far;
-                        graphics.DrawString(String.Format("{0}", arr[i]), m_font, m_textBrush,
-                            new PointF((float)(dmax + dxspace / m_iHistogramBuckets / 2), (float)(yp - dbuffer)), m_stringFmt);
+                        graphics.DrawString(String.Format("{0}", bucketCounts[i]), m_font, m_textBrush,
+                            new PointF((float)(dmax + dxspace / m_iHistogramBuckets / 2), (float)(yp - barHeight)), m_stringFmt);
                     }
                     else if ((m_flags & FLAG_SHOWPERCENTILES) > 0)
                     {
                         m_stringFmt.LineAlignment = StringAlignment.Far;
-                        graphics.DrawString(String.Format("{0:0%}", ((double)arr[i] / (double)m_dDataSet1.Length)), m_font, m_textBrush,
-                            new PointF((float)(dmax + dxspace / m_iHistogramBuckets / 2), (float)(yp - dbuffer)), m_stringFmt);
+                        graphics.DrawString(String.Format("{0:0%}", ((double)bucketCounts[i] / (double)m_dDataSet1.Length)), m_font, m_textBrush,
+                            new PointF((float)(dmax + dxspace / m_iHistogramBuckets / 2), (float)(yp - barHeight)), m_stringFmt);
                     }
 
                     if ((m_flags & FLAG_HISTOGRAMBORDER) > 0)
                     {
-                        graphics.DrawLine(m_grayPen, (float)dmax, (float)(yp - dbuffer), (float)dmax, (float)yp);
-                        graphics.DrawLine(m_grayPen, (float)dmax, (float)(yp - dbuffer),
-                            (float)(dmax + dxspace / m_iHistogramBuckets), (float)(yp - dbuffer));
+                        graphics.DrawLine(m_grayPen, (float)dmax, (float)(yp - barHeight), (float)dmax, (float)yp);
+                        graphics.DrawLine(m_grayPen, (float)dmax, (float)(yp - barHeight),
+                            (float)(dmax + dxspace / m_iHistogramBuckets), (float)(yp - barHeight));
                     }
                     dmax += dxspace / m_iHistogramBuckets;
 
@@ -1433,10 +1428,10 @@ namespace SelleVel
                         // The right edge is drawn only where the next bar is lower, or after the
                         // last bar. Where the next bar is higher, its own left edge already covers
                         // that line.
-                        if (i == m_iHistogramBuckets - 1 || arr[i + 1] * yscale < dbuffer)
+                        if (i == m_iHistogramBuckets - 1 || bucketCounts[i + 1] * yscale < barHeight)
                         {
-                            graphics.DrawLine(m_grayPen, (float)dmax, (float)(yp - dbuffer), (float)dmax,
-                                    (i == m_iHistogramBuckets - 1) ? (float)yp : (float)(yp - ((double)arr[i + 1]) * yscale));
+                            graphics.DrawLine(m_grayPen, (float)dmax, (float)(yp - barHeight), (float)dmax,
+                                    (i == m_iHistogramBuckets - 1) ? (float)yp : (float)(yp - bucketCounts[i + 1] * yscale));
                         }
                     }
                 }
@@ -1453,7 +1448,7 @@ namespace SelleVel
                 dmax += dxspace / m_iHistogramBuckets;
             }
 
-            // Next is QV Cumulative
+            // Quick View cumulative curve
 
             t1 = t2 = m_iHistogramBuckets;
             // The pixel step is truncated to an integer, so the points can end a few pixels short
@@ -1465,7 +1460,7 @@ namespace SelleVel
             if ((m_flags & FLAG_QV_CUMULATIVE) != 0)
             {
                 dt = (m_max - m_min) / m_iHistogramBuckets;
-                dt2 = m_min;
+                bucketTop = m_min;
 
                 // number of values localized by this point
                 int k = 0;
@@ -1486,11 +1481,11 @@ namespace SelleVel
 
                 for (i = 1; i <= t1 + 1; i++)
                 {
-                    dt2 += dt; // dt2 refers to the current bucket index point
+                    bucketTop += dt; // upper edge of the current bucket
                     // This single forward pass over k only counts correctly when m_dDataSet1 is
                     // sorted ascending. DrawQuickView sorts it before it gets here. Each value is
                     // counted once, in the first bucket whose upper edge it does not exceed.
-                    while (k < m_dDataSet1.Length && m_dDataSet1[k] <= dt2)
+                    while (k < m_dDataSet1.Length && m_dDataSet1[k] <= bucketTop)
                     {
                         k++;
                         sum++;
@@ -1507,7 +1502,7 @@ namespace SelleVel
                     // Counts are scaled so the largest one, n, reaches height * 0.8, which equals
                     // yspace. For the cumulative curve, n is the running total at the last bucket,
                     // so the top of the curve is the 100% line.
-                    pts1[i].Y = (float)(yp - ((double)pts1[i].Y) * (height * 0.8) / ((double)n));
+                    pts1[i].Y = (float)(yp - pts1[i].Y * (height * 0.8) / n);
                 }
 
                 // if only cumulative
@@ -1544,7 +1539,7 @@ namespace SelleVel
                 graphics.DrawCurve(m_pen, pts1);
             }
 
-            // Next is QV Curve
+            // Quick View bucket curve
 
             t1 = t2 = m_iHistogramBuckets;
             t3 = (int)(dxspace / t1);
@@ -1553,7 +1548,7 @@ namespace SelleVel
             if ((m_flags & FLAG_QV_CURVE) != 0)
             {
                 dt = (m_max - m_min) / m_iHistogramBuckets;
-                dt2 = m_min;
+                bucketTop = m_min;
 
                 // number of values localized by this point
                 int k = 0;
@@ -1574,8 +1569,8 @@ namespace SelleVel
                     // Resetting sum on every bucket makes this a per-bucket count, unlike the
                     // running total in the cumulative pass above.
                     sum = 0;
-                    dt2 += dt; // dt2 refers to the current bucket index point
-                    while (k < m_dDataSet1.Length && m_dDataSet1[k] <= dt2)
+                    bucketTop += dt; // upper edge of the current bucket
+                    while (k < m_dDataSet1.Length && m_dDataSet1[k] <= bucketTop)
                     {
                         k++;
                         sum++;
@@ -1589,7 +1584,7 @@ namespace SelleVel
                 }
                 for (i = 0; i <= t1 + 1; i++)
                 {
-                    pts1[i].Y = (float)(yp - ((double)pts1[i].Y) * (height * 0.8) / ((double)n));
+                    pts1[i].Y = (float)(yp - pts1[i].Y * (height * 0.8) / n);
                 }
 
                 // A tension of 0.25 gives only slight smoothing between bucket points, so the
@@ -1615,9 +1610,9 @@ namespace SelleVel
             double height = (double)(rc.Bottom - rc.Top);
             double yintercept = height / 8.0;
             double yspace = height * 0.80;
-            double yp = (double)(rc.Bottom - (height - yspace) / 2);
+            double yp = rc.Bottom - (height - yspace) / 2;
             double rl = (double)rc.Left;
-            double xintercept = (double)width / 2;
+            double xintercept = width / 2;
             double dxspace = width * 0.85;
 
             PointF[] pts = new PointF[4];
@@ -1636,7 +1631,7 @@ namespace SelleVel
             graphics.DrawLine(m_grayPen, pts[0].X, 0, pts[0].X, (float)yp);
 
             graphics.DrawLine(m_blackPen,
-                new PointF((float)pts[1].X + (pts[2].X - pts[1].X) / 2, (float)0.0),
+                new PointF(pts[1].X + (pts[2].X - pts[1].X) / 2, (float)0.0),
                 new PointF(pts[1].X + (pts[2].X - pts[1].X) / 2, (float)yp + 3));
 
             graphics.DrawLine(m_grayPen, pts[2].X, 0, pts[2].X, (float)yp);
@@ -1650,11 +1645,11 @@ namespace SelleVel
             x = rc.Top + (height - yspace) / 2;
 
             graphics.DrawString("min", m_font, m_textBrush,
-                        new PointF((float)(pts[0].X + 2), (float)x), m_stringFmt);
+                        new PointF(pts[0].X + 2, (float)x), m_stringFmt);
             graphics.DrawString("mean", m_font, m_textBrush,
-                        new PointF((float)(pts[1].X + (pts[2].X - pts[1].X) / 2 + 2), (float)x), m_stringFmt);
+                        new PointF(pts[1].X + (pts[2].X - pts[1].X) / 2 + 2, (float)x), m_stringFmt);
             graphics.DrawString("max", m_font, m_textBrush,
-                        new PointF((float)(pts[2].X + 2), (float)x), m_stringFmt);
+                        new PointF(pts[2].X + 2, (float)x), m_stringFmt);
 
             graphics.DrawLine(m_blackPen, (float)rc.Left, (float)yp, (float)rc.Right, (float)yp);
 
@@ -1676,16 +1671,16 @@ namespace SelleVel
             double height = (double)(rc.Bottom - rc.Top);
             double yintercept = height / 8.0;
             double yspace = height * 0.80;
-            double yp = (double)(rc.Bottom - (height - yspace) / 2);
+            double yp = rc.Bottom - (height - yspace) / 2;
             double rl = (double)rc.Left;
-            double xintercept = (double)width / 2;
+            double xintercept = width / 2;
             double dxspace = width * 0.85;
 
             PointF[] pts = new PointF[3];
 
 
             double range = m_max - m_min;
-            double dmid;
+            double xMean;
 
             pts[0].X = (float)(rc.Left + (width - xspace) / 2);
             pts[0].Y = (float)(rc.Bottom - (height - yspace) / 2);
@@ -1694,21 +1689,21 @@ namespace SelleVel
             pts[2].X = (float)(rc.Right - (width - xspace) / 2);
             pts[2].Y = (float)(rc.Bottom - (height - yspace) / 2);
 
-            graphics.DrawLine(m_grayPen, new PointF((float)pts[0].X, (float)0.0), new PointF(pts[0].X, (float)yp));
+            graphics.DrawLine(m_grayPen, new PointF(pts[0].X, (float)0.0), new PointF(pts[0].X, (float)yp));
             graphics.DrawLine(m_blackPen,
-                new PointF((float)pts[1].X, (float)0), new PointF(pts[1].X, (float)yp + 3));
-            graphics.DrawLine(m_grayPen, new PointF((float)pts[2].X, (float)0.0), new PointF(pts[2].X, (float)yp));
+                new PointF(pts[1].X, (float)0), new PointF(pts[1].X, (float)yp + 3));
+            graphics.DrawLine(m_grayPen, new PointF(pts[2].X, (float)0.0), new PointF(pts[2].X, (float)yp));
 
-            double dam;
+            double dMean;
             // This is the triangular mean (min + mode + max) / 3, shown dashed only when it is off
             // the mode.
-            dam = (m_min + m_max + m_mostlikely) / 3;
+            dMean = (m_min + m_max + m_mostlikely) / 3;
 
-            if (dam != m_mostlikely)
+            if (dMean != m_mostlikely)
             {
-                dmid = rc.Left + (width - xspace) / 2 + (xspace * (dam - m_min)) / range;
+                xMean = rc.Left + (width - xspace) / 2 + (xspace * (dMean - m_min)) / range;
                 m_grayPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
-                graphics.DrawLine(m_grayPen, new PointF((float)dmid, (float)0.0), new PointF((float)dmid, (float)yp + 3));
+                graphics.DrawLine(m_grayPen, new PointF((float)xMean, (float)0.0), new PointF((float)xMean, (float)yp + 3));
                 m_grayPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
             }
 
@@ -1720,14 +1715,13 @@ namespace SelleVel
 
             x = rc.Top + (height - yspace) / 2;
             graphics.DrawString("min", m_font, m_textBrush,
-                        new PointF((float)(pts[0].X + 2), (float)x), m_stringFmt);
+                        new PointF(pts[0].X + 2, (float)x), m_stringFmt);
             graphics.DrawString("mode", m_font, m_textBrush,
-                        new PointF((float)(pts[1].X + 2), (float)x), m_stringFmt);
+                        new PointF(pts[1].X + 2, (float)x), m_stringFmt);
             graphics.DrawString("max", m_font, m_textBrush,
-                        new PointF((float)(pts[2].X + 2), (float)x), m_stringFmt);
+                        new PointF(pts[2].X + 2, (float)x), m_stringFmt);
             graphics.DrawLine(m_blackPen, new PointF((float)rc.Left, (float)yp), new PointF((float)rc.Right, (float)yp));
 
-            // CHART SCALE CALL
             DrawChartScale(graphics, xspace, range, yp, m_mostlikely, pts[1].X, rc);
         }
 
@@ -1992,8 +1986,7 @@ namespace SelleVel
         public string SerializeFont( Font f )
         {
             System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(typeof(Font));
-            string strFont = tc.ConvertToString( f );
-            return strFont.Replace( "|", "::");
+            return tc.ConvertToString( f ).Replace( "|", "::");
         }
 
         /// <summary>
@@ -2030,7 +2023,6 @@ namespace SelleVel
             }
             set
             {
-                //convert colors to argb
                 double w = Width;
                 double h = Height;
                 if (value == null)
